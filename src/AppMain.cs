@@ -2066,6 +2066,7 @@ namespace PlatformerPrototype
 
 								world.currentLevelNumber = -2;
 								world.level = Map.Open ("/Application/resources/intro.tmx");
+								world.gameState.intro = true;
 								world.clearAndSpawn = true;
 								world.player.freeze = true;
 
