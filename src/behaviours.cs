@@ -127,6 +127,7 @@ namespace PlatformerPrototype
             // change while it is being enumerated.
             List<Entity> remove = new List<Entity>();
             foreach(Entity b in w.bullets) {
+                if(e.health<=0) break;
                 if(b.instersects(e)) {
                     remove.Add(b);
                     e.health -= b.dammage;
