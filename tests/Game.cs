@@ -96,6 +96,20 @@ namespace PlatformerPrototype.Tests
 			}
 		}
 
+		/// <summary>
+		/// Plays frames, the lines given in turn, until done holds or 3000 frames have passed;
+		/// spare lines serve the loading screens of a level change.
+		/// </summary>
+		public static void Until (World world, Func<World, bool> done, params string[] lines)
+		{
+			Input (Enumerable.Range (0, 3004).Select (i => lines [i % lines.Length]).ToArray ());
+			Director.Instance.Update ();
+			for (int i = 0; i < 3000 && !done (world); i++) {
+				world.update ();
+				Director.Instance.Update ();
+			}
+		}
+
 		public static string[] Lines (int count, string line = "")
 		{
 			return Enumerable.Repeat (line, count).ToArray ();

@@ -10,14 +10,14 @@ namespace PlatformerPrototype.Tests
 	public class ScreenTests
 	{
 		/// <summary>
-		/// Triangle on the hub's thing that holds a T: one frame with Triangle, the loading screen's
-		/// frame, then a blank frame and a frame for each character of the text typed first.
+		/// Triangle on the level's thing that holds a T: one frame with Triangle, the loading
+		/// screen's frame, then a blank frame and a frame for each character of the text typed first.
 		/// </summary>
-		static World Open<T> (int typed, params string[] then)
+		static World Open<T> (int level, int typed, params string[] then)
 		{
 			GameState state = new GameState (5);
 			state.levelData [0, GameState.HAS_ALL_COMPLETED] = true;
-			World w = Game.InLevel (-1, state);
+			World w = Game.InLevel (level, state);
 			Entity thing = w.inert.First (e => e.mind.Any (b => b is T));
 			w.player.x = thing.x;
 			w.player.y = thing.y;
@@ -38,7 +38,7 @@ namespace PlatformerPrototype.Tests
 		[Fact]
 		public void BookTurnsPagesAndClosesOnStart ()
 		{
-			Open<OpensBookBehvaiour> (I18N.getString (I18N.BOOK_SPLASH).Length, new[] { "", "right", "" }.Concat (StartPressed).ToArray ());
+			Open<OpensBookBehvaiour> (-1, I18N.getString (I18N.BOOK_SPLASH).Length, new[] { "", "right", "" }.Concat (StartPressed).ToArray ());
 
 			string screen = Game.Screen.ToString ();
 			Assert.Contains ("THE BOOK OF WORLDS | PAGE 1 > | " + Shown (I18N.CLOSE_BOOK) + " | " + Shown (I18N.LESSON_0), screen);
@@ -49,7 +49,7 @@ namespace PlatformerPrototype.Tests
 		[Fact]
 		public void PaddleBallServesOnCrossAndClosesOnStart ()
 		{
-			Open<OpensPaddleBallBehaviour> (I18N.getString (I18N.BOUNCE_INTRO).Length, new[] { "", "cross", "", "" }.Concat (StartPressed).ToArray ());
+			Open<OpensPaddleBallBehaviour> (-1, I18N.getString (I18N.BOUNCE_INTRO).Length, new[] { "", "cross", "", "" }.Concat (StartPressed).ToArray ());
 
 			string screen = Game.Screen.ToString ();
 			Assert.Contains ("| SCORE: 0 | BEST: 0 | CROSS: serve the ball | START: quit\n", screen);
@@ -58,20 +58,25 @@ namespace PlatformerPrototype.Tests
 		}
 
 		[Fact]
-		public void RadarMapShowsItsKeyAndClosesOnStart ()
+		public void RadarMapShowsItsKeyAndReturnsToTheLevelOnStart ()
 		{
-			Open<OpensMapBehvaiour> (I18N.getString (I18N.MAP_INTRO).Length, new[] { "" }.Concat (StartPressed).ToArray ());
+			World w = Open<OpensMapBehvaiour> (1, I18N.getString (I18N.MAP_INTRO).Length, new[] { "" }.Concat (StartPressed).ToArray ());
 
 			string screen = Game.Screen.ToString ();
 			Assert.Contains ("| ORB | EXIT | MEMORY CARD | YOU | PRESS START\n", screen);
 			Assert.Matches ("[0-9]+\n$", screen);
+
+			float x = w.player.x;
+			Game.Play (w, Game.Lines (10, "left"));
+			Assert.Equal (1, w.currentLevelNumber);
+			Assert.True (w.player.x < x);
 		}
 
 		[Fact]
 		public void CreditsTypeBothTextsAndCloseOnStart ()
 		{
 			string credits = I18N.getString (I18N.CREDITS);
-			Open<OpensCreditsBehaviour> (I18N.getString (I18N.CREDITS_SPLASH).Length, Game.Lines (credits.Length + 1).Concat (StartPressed).ToArray ());
+			Open<OpensCreditsBehaviour> (-1, I18N.getString (I18N.CREDITS_SPLASH).Length, Game.Lines (credits.Length + 1).Concat (StartPressed).ToArray ());
 
 			string screen = Game.Screen.ToString ();
 			Assert.Contains ("| CREDITS\n", screen);

@@ -30,7 +30,7 @@ namespace PlatformerPrototype.Tests
 			Assert.Equal (224, w.player.y);
 			Assert.Equal (2, w.sdCount);
 			Assert.Equal (2, w.baloonCount);
-			Assert.Equal (new[] { 1, 3, 4, 4, 5, 5 }, w.collectables.Select (e => e.collectValue).OrderBy (v => v));
+			Assert.Equal (new[] { 3, 4, 4, 5, 5 }, w.collectables.Select (e => e.collectValue).OrderBy (v => v));
 			Assert.Equal (3, w.guys.Count);
 
 			// Once the gun is owned its pickups show; a taken orb does not come back.
@@ -38,7 +38,7 @@ namespace PlatformerPrototype.Tests
 			state.levelData [0, GameState.HAS_ALL_ORB] = true;
 			w.clearAndSpawn = true;
 			w.update ();
-			Assert.Equal (new[] { 1, 4, 4, 5, 5, 6 }, w.collectables.Select (e => e.collectValue).OrderBy (v => v));
+			Assert.Equal (new[] { 4, 4, 5, 5, 6 }, w.collectables.Select (e => e.collectValue).OrderBy (v => v));
 		}
 
 		[Fact]
@@ -53,19 +53,32 @@ namespace PlatformerPrototype.Tests
 			w.update ();
 			// Door 2 and the battle door open.
 			Assert.Equal (3, Doors (w));
+			Assert.DoesNotContain (w.inert, e => e.mind.Any (b => b is OpensMapBehvaiour));
+		}
+
+		[Fact]
+		public void EveryLevelHasMonstersOnItsPathAndARadarByTheStart ()
+		{
+			for (int level = 1; level <= 8; level++) {
+				World w = Game.InLevel (level, new GameState (5));
+				Assert.Contains (w.guys, g => g.y == w.starty && g.mind.Any (b => b is PlatformCrawlerBehaviour));
+				Assert.Contains (w.guys, g => g.w < 100 && g.mind.Any (b => b is DriftBehaviour || b is ShootAtPlayerBehvaiour));
+				Assert.Contains (w.inert, e => e.mind.Any (b => b is OpensMapBehvaiour) && e.x - w.startx < 64);
+				Assert.Equal (level >= 4, w.guys.Any (g => g.w == 100));
+			}
 		}
 
 		[Fact]
 		public void CollectingCardsOpensTheExitAndPickupsDoWhatTheyGive ()
 		{
-			World w = Game.InLevel (1, new GameState (5));
+			World w = Game.InLevel (2, new GameState (5));
 
 			Touch (w, w.collectables.First (e => e.collectValue == CollectsBehaviour.COLLECT_HEART));
 			Assert.Equal (20, w.gameState.score);
 
 			Touch (w, w.collectables.First (e => e.collectValue == CollectsBehaviour.COLLECT_ORB));
-			Assert.True (w.gameState.hasGun);
-			Assert.True (w.gameState.levelData [0, GameState.HAS_ALL_ORB]);
+			Assert.True (w.gameState.hasWallJump);
+			Assert.True (w.gameState.levelData [1, GameState.HAS_ALL_ORB]);
 
 			Entity[] cards = w.collectables.Where (e => e.collectValue == CollectsBehaviour.COLLECT_SD).ToArray ();
 			Touch (w, cards [0]);
@@ -116,23 +129,38 @@ namespace PlatformerPrototype.Tests
 			Touch (w, guy);
 			Assert.Equal (2, state.hearts);
 			Assert.Contains (w.collectables, e => e.collectValue == CollectsBehaviour.COLLECT_CRACKED_HEART);
+		}
 
-			w.player.invunerable = 0;
-			w.player.x = 100;
-			w.player.y = (w.level.Height + 9) * 16;
-			w.update ();
-			Assert.Equal (1, state.hearts);
-			Assert.Equal ((w.startx, w.starty), ((int)w.player.x, (int)w.player.y));
+		[Fact]
+		public void StandingWhereTheCrawlerWalksEndsInDeathAndTheHubsHint ()
+		{
+			GameState state = new GameState (5);
+			World w = Game.InLevel (1, state);
+			w.player.x = 200;
 
-			// With no heart left a fall is death, and the hub loads with the hearts refilled.
-			state.hearts = 0;
-			w.player.y = (w.level.Height + 9) * 16;
-			Game.Input ("");
-			for (int i = 0; i < 102 && w.currentLevelNumber == 1; i++) {
-				w.update ();
-			}
+			Game.Until (w, x => x.currentLevelNumber != 1, "");
 			Assert.Equal (-1, w.currentLevelNumber);
 			Assert.Equal (3, state.hearts);
+			Game.Until (w, x => AppMain.text != "", "");
+			Assert.Equal (I18N.getString (40).ToUpper ().Split ('\n') [0], AppMain.text);
+			File.Delete ("/Documents/save5.txt");
+		}
+
+		[Fact]
+		public void AFallIntoTheGapGoesBackToTheStartAndTheFourthKills ()
+		{
+			GameState state = new GameState (5);
+			World w = Game.InLevel (1, state);
+			Touch (w, w.collectables.First (e => e.collectValue == CollectsBehaviour.COLLECT_SD));
+			w.player.x = w.startx;
+
+			for (int fall = 1; fall <= 3; fall++) {
+				Game.Until (w, x => x.player.y > 300, "right");
+				Game.Until (w, x => x.player.y <= x.starty, "");
+				Assert.Equal ((w.startx, 3 - fall, 0, 1), ((int)w.player.x, state.hearts, state.brokenHearts, w.sdCollected));
+			}
+			Game.Until (w, x => x.currentLevelNumber != 1, "right");
+			Assert.Equal (-1, w.currentLevelNumber);
 			File.Delete ("/Documents/save5.txt");
 		}
 
@@ -141,9 +169,13 @@ namespace PlatformerPrototype.Tests
 		{
 			World w = Game.InLevel (1, new GameState (5));
 
-			Game.Play (w, Game.Lines (60, "right"));
+			// Under the low ceiling at the start a jump goes nowhere; a few steps on, one clears the gap.
+			Game.Play (w, "cross");
+			Assert.Equal (224, w.player.y);
+			Game.Play (w, Game.Lines (8, "right").Concat (new[] { "right cross" }).Concat (Game.Lines (60, "right")).ToArray ());
 			// The step at column 20 stops the walk.
 			Assert.InRange (w.player.x, 280, 312);
+			Assert.Equal (224, w.player.y);
 
 			Game.Play (w, new[] { "right cross" }.Concat (Game.Lines (30, "right")).ToArray ());
 			Assert.True (w.player.x > 340);
@@ -168,30 +200,53 @@ namespace PlatformerPrototype.Tests
 		}
 
 		[Fact]
-		public void ShotsHurtMonstersAndAKillScores ()
+		public void ShootingThePathsMonstersScoresEachKillInTheSave ()
 		{
 			GameState state = new GameState (5);
 			state.hasGun = true;
 			World w = Game.InLevel (1, state);
-			Entity guy = w.guys.First (g => g != w.player);
+			// Three shots a press, as with two gun pickups: still one kill's score a monster.
+			state.guns = 2;
 
-			Game.Play (w, "square", "");
-			Assert.Single (w.bullets);
+			foreach (Entity guy in w.guys.Where (g => g != w.player).ToList ()) {
+				// Kept in the air 40 pixels to the monster's left, facing it.
+				Game.Until (w, x => {
+					x.player.x = guy.x - 40;
+					x.player.y = guy.y;
+					x.player.yv = 0;
+					return !x.guys.Contains (guy);
+				}, "square", "");
+			}
+			Assert.Equal (36, state.score);
 
-			w.bullets [0].x = guy.x;
-			w.bullets [0].y = guy.y;
-			w.update ();
-			Assert.Equal (40, guy.health);
-			Assert.Empty (w.bullets);
+			foreach (Entity card in w.collectables.Where (e => e.collectValue == CollectsBehaviour.COLLECT_SD).ToList ()) {
+				Touch (w, card);
+			}
+			w.player.x = w.endx;
+			w.player.y = w.endy;
+			Game.Until (w, x => x.currentLevelNumber != 1, "triangle", "");
+			Assert.Equal (36, AppMain.loadState (5).score);
+			File.Delete ("/Documents/save5.txt");
+		}
 
-			guy.health = 20;
-			w.shoot (w.player);
+		[Fact]
+		public void TheBossKillsWhoStandsUnderItAndIsWalkedPastToTheExit ()
+		{
+			World w = Game.InLevel (4, new GameState (5));
+			w.player.x = w.guys.Single (g => g.w == 100).x;
+			Game.Until (w, x => x.currentLevelNumber != 4, "");
+			Assert.Equal (-1, w.currentLevelNumber);
+
+			w.loadLevel (4);
 			w.update ();
-			w.bullets [0].x = guy.x;
-			w.bullets [0].y = guy.y;
-			w.update ();
-			Assert.DoesNotContain (guy, w.guys);
-			Assert.Equal (18, state.score);
+			Touch (w, w.collectables.First (e => e.collectValue == CollectsBehaviour.COLLECT_SD));
+			// From the foot of the step, past the boss room, to the exit.
+			w.player.x = 360;
+			w.player.y = 224;
+			Game.Until (w, x => x.player.x >= x.endx - 4, "right");
+			Game.Until (w, x => x.currentLevelNumber != 4, "triangle", "");
+			Assert.True (AppMain.loadState (5).levelData [3, GameState.HAS_ALL_COMPLETED]);
+			File.Delete ("/Documents/save5.txt");
 		}
 
 		[Fact]
