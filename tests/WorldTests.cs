@@ -187,16 +187,22 @@ namespace PlatformerPrototype.Tests
 		{
 			GameState state = new GameState (5);
 			World w = Game.InLevel (4, state);
-			Entity flip = w.inert.Single (e => e.mind.Any (b => b is FlipPlayerBehaviour));
+			Entity flip = w.inert.Where (e => e.mind.Any (b => b is FlipPlayerBehaviour)).OrderBy (e => e.y).Last ();
 			w.player.x = flip.x;
 			w.player.y = flip.y + 16;
 
 			Game.Play (w, "triangle", "");
 			Assert.False (w.player.yflip);
 
+			// Flipped, the player falls to the ceiling, where a stone above flips them back.
 			state.hasGravity = true;
 			Game.Play (w, "triangle", "");
 			Assert.True (w.player.yflip);
+			Game.Play (w, Game.Lines (40));
+			Assert.Equal (31, w.player.y);
+			Game.Play (w, new[] { "triangle" }.Concat (Game.Lines (40)).ToArray ());
+			Assert.False (w.player.yflip);
+			Assert.Equal (224, w.player.y);
 		}
 
 		[Fact]
