@@ -99,6 +99,11 @@ namespace PlatformerPrototype.Tests
 			Assert.Equal (-1, w.currentLevelNumber);
 			Assert.True (w.clearAndSpawn);
 			File.Delete ("/Documents/save5.txt");
+
+			// From the hub, leaving goes back to the title and the slot menu; slot 0, reset, starts the intro.
+			Game.Input ("", "down", "", "start", "", "", "start", "", "", "start", "", "down", "", "down", "", "start", "", "up", "", "up", "", "start", "", "", "");
+			AppMain.pauseMenu (w, AppMain.m);
+			Assert.Equal ((-2, true), (w.currentLevelNumber, w.gameState.intro));
 		}
 
 		[Fact]
