@@ -203,6 +203,8 @@ namespace PlatformerPrototype
 						if(isSolid(e.x + 15, e.y, w) 
 							|| isSolid (e.x+15, e.y+16, w)){
 							if(w.jump){
+								AppMain.jump.Play();
+								w.jump = false;
 								e.yv = -14;
 								e.xv = -6;
 								e.faceLeft = true;
@@ -288,6 +290,8 @@ namespace PlatformerPrototype
 						if(isSolid(e.x + 15, e.y, w) 
 							|| isSolid (e.x+15, e.y-16, w)){
 							if(w.jump){
+								AppMain.jump.Play();
+								w.jump = false;
 								e.yv = 14;
 								e.xv = -6;
 								e.faceLeft = true;
