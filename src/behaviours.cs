@@ -84,9 +84,10 @@ namespace PlatformerPrototype
 					// still checked above.
 					if(e.invunerable>0)
 						return;
-					// The invulnerability check runs once before this loop. If several guys
-					// overlap the player in one frame, each one takes a heart.
+					// Once a guy has taken a heart, the player is invulnerable, so other guys
+					// overlapping in the same frame take nothing.
 					foreach(Entity b in w.guys) {
+						if(e.invunerable>0) break;
 						if(b==w.player) continue;
 						if(b.invunerable==0 && b.instersects(e)) {
 						    w.gameState.guns = 0;

@@ -129,6 +129,14 @@ namespace PlatformerPrototype.Tests
 			Touch (w, guy);
 			Assert.Equal (2, state.hearts);
 			Assert.Contains (w.collectables, e => e.collectValue == CollectsBehaviour.COLLECT_CRACKED_HEART);
+
+			// Two guys touching at once cost one heart, as one does.
+			Entity other = w.guys.Last (g => g != w.player);
+			other.x = guy.x;
+			other.y = guy.y;
+			w.player.invunerable = 0;
+			Touch (w, guy);
+			Assert.Equal (1, state.hearts);
 		}
 
 		[Fact]
