@@ -356,7 +356,7 @@ namespace PlatformerPrototype
 
 						shard.addBehaviour (new BounceBehaviour (4));
 						shard.addRenderer (new SmallSpriteRenderer ());
-						shard.addBehaviour (new TimeOutBehvaiour (100));
+						shard.addBehaviour (new TimeOutBehaviour (100));
 
 						// Shards go to a pending list rather than straight into inert, so inert is
 						// not changed while other code may be walking it.
@@ -423,7 +423,7 @@ namespace PlatformerPrototype
 						case 13:
 							c.tiley = 8;
 							c.tilex = 5;
-							c.addBehaviour (new OpensBookBehvaiour ());
+							c.addBehaviour (new OpensBookBehaviour ());
 							w.inert.Add (c);
 							continue;
 						case 14:
@@ -435,7 +435,7 @@ namespace PlatformerPrototype
 						case 44:
 							c.tiley = 8;
 							c.tilex = 5;
-							c.addBehaviour (new OpensMapBehvaiour ());
+							c.addBehaviour (new OpensMapBehaviour ());
 							w.inert.Add (c);
 							continue;
 						case 45:
@@ -763,7 +763,7 @@ namespace PlatformerPrototype
 							ed.addBehaviour (new DriftBehaviour (true));
 							// The second argument is a random start within the firing period, so
 							// enemies placed together do not all fire on the same frame.
-							ed.addBehaviour (new ShootAtPlayerBehvaiour (80, r.Next(80), true));
+							ed.addBehaviour (new ShootAtPlayerBehaviour (80, r.Next(80), true));
 							ed.addBehaviour (new IsHurtByBulletsBehaviour ());
 							break;
 						case 74:
@@ -772,7 +772,7 @@ namespace PlatformerPrototype
 							ed.frameMax = 1;
 							ed.health = 200;
 							ed.faceLeft = true;
-							ed.addBehaviour (new ShootAtPlayerBehvaiour (80, r.Next(80), false));
+							ed.addBehaviour (new ShootAtPlayerBehaviour (80, r.Next(80), false));
 							ed.addBehaviour (new IsHurtByBulletsBehaviour ());
 							break;
 						case 75:
@@ -781,7 +781,7 @@ namespace PlatformerPrototype
 							ed.frameMax = 1;
 							ed.health = 200;
 							ed.faceLeft = false;
-							ed.addBehaviour (new ShootAtPlayerBehvaiour (80, r.Next(80), false));
+							ed.addBehaviour (new ShootAtPlayerBehaviour (80, r.Next(80), false));
 							ed.addBehaviour (new IsHurtByBulletsBehaviour ());
 							break;
 						case 104:
@@ -790,7 +790,7 @@ namespace PlatformerPrototype
 							ed.frameMax = 4;
 							ed.health = 30;
 							ed.addBehaviour (new DriftBehaviour (false));
-							ed.addBehaviour (new ShootAtPlayerBehvaiour (30, r.Next(30), true));
+							ed.addBehaviour (new ShootAtPlayerBehaviour (30, r.Next(30), true));
 							ed.addBehaviour (new IsHurtByBulletsBehaviour ());
 							break;
 						// Id 105 is the boss, and its setup depends on the level number (4 to 8).
@@ -822,7 +822,7 @@ namespace PlatformerPrototype
 								ed.w = 100;
 								ed.h = 100;
 								ed.addBehaviour (new DriftBehaviour (false));
-								ed.addBehaviour (new ShootAtPlayerBehvaiour(10, r.Next(10), true));
+								ed.addBehaviour (new ShootAtPlayerBehaviour(10, r.Next(10), true));
 								ed.addBehaviour (new IsHurtByBulletsBehaviour (true));
 							}
 
@@ -836,7 +836,7 @@ namespace PlatformerPrototype
 								ed.w = 100;
 								ed.h = 100;
 								ed.addBehaviour (new PlatformCrawlerBehaviour (true));
-								ed.addBehaviour (new ShootAtPlayerBehvaiour(30, r.Next(30), true));
+								ed.addBehaviour (new ShootAtPlayerBehaviour(30, r.Next(30), true));
 								ed.addBehaviour (new BombDropperBehaviour (30, r.Next(30), true));
 								ed.addBehaviour (new IsHurtByBulletsBehaviour (true));
 								ed.addBehaviour (new BobBehaviour());
@@ -853,7 +853,7 @@ namespace PlatformerPrototype
 								enrender.render_h = 128;
 								ed.w = 100;
 								ed.h = 100;
-								ed.addBehaviour(new ShootAtPlayerBehvaiour(20, r.Next(20), true));
+								ed.addBehaviour(new ShootAtPlayerBehaviour(20, r.Next(20), true));
 								ed.addBehaviour (new BombDropperBehaviour (30, r.Next(30), true));
 								ed.addBehaviour (new IsHurtByBulletsBehaviour (true));
 								ed.addBehaviour (new PulseBehaviour (enrender, 120, tile_s / 2, true, false));
@@ -869,7 +869,7 @@ namespace PlatformerPrototype
 								ed.w = 100;
 								ed.h = 100;
 								int seang = r.Next(10);
-								ed.addBehaviour (new ShootFacesAtPlayerBehvaiour(90, seang, true));
+								ed.addBehaviour (new ShootFacesAtPlayerBehaviour(90, seang, true));
 								ed.addBehaviour (new IsHurtByBulletsBehaviour (true));
 								ed.addBehaviour (new PulseBehaviour (enrender, 120, tile_s / 2, true, true));
 								ed.addBehaviour (new PlatformCrawlerBehaviour (true));

@@ -120,7 +120,7 @@ namespace PlatformerPrototype
 					monster.frameMax = 2;
 					monster.health = 30;
 					monster.addBehaviour(new DriftBehaviour(true));
-					monster.addBehaviour(new ShootAtPlayerBehvaiour(80, r.Next(80), true));
+					monster.addBehaviour(new ShootAtPlayerBehaviour(80, r.Next(80), true));
 					monster.addBehaviour(new IsHurtByBulletsBehaviour());
 					break;
 				case 3:
@@ -129,7 +129,7 @@ namespace PlatformerPrototype
 					monster.frameMax = 4;
 					monster.health = 30;
 					monster.addBehaviour(new DriftBehaviour(false));
-					monster.addBehaviour(new ShootAtPlayerBehvaiour(30, r.Next(30), true));
+					monster.addBehaviour(new ShootAtPlayerBehaviour(30, r.Next(30), true));
 					monster.addBehaviour(new IsHurtByBulletsBehaviour());
 					break;
 				case 4:
@@ -156,7 +156,7 @@ namespace PlatformerPrototype
 					monster.w = 100;
 					monster.h = 100;
 					monster.addBehaviour(new DriftBehaviour(false));
-					monster.addBehaviour(new ShootAtPlayerBehvaiour(10, r.Next(10), true));
+					monster.addBehaviour(new ShootAtPlayerBehaviour(10, r.Next(10), true));
 					monster.addBehaviour(new IsHurtByBulletsBehaviour(true));
 					break;
 				case 6:
@@ -169,7 +169,7 @@ namespace PlatformerPrototype
 					monster.w = 100;
 					monster.h = 100;
 					monster.addBehaviour(new PlatformCrawlerBehaviour(true));
-					monster.addBehaviour(new ShootAtPlayerBehvaiour(30, r.Next(30), true));
+					monster.addBehaviour(new ShootAtPlayerBehaviour(30, r.Next(30), true));
 					monster.addBehaviour(new BombDropperBehaviour(30, r.Next(30), true));
 					monster.addBehaviour(new IsHurtByBulletsBehaviour(true));
 					monster.addBehaviour(new BobBehaviour());
@@ -380,7 +380,7 @@ namespace PlatformerPrototype
 			dust.tiley = 1; dust.tilex = 13;
 			dust.addBehaviour(new BounceBehaviour(4));
 			dust.addRenderer(new SmallSpriteRenderer());
-			dust.addBehaviour(new TimeOutBehvaiour(80));
+			dust.addBehaviour(new TimeOutBehaviour(80));
 			toBeAddedToInert.Add(dust);
 		}
 		
@@ -393,7 +393,7 @@ namespace PlatformerPrototype
 			dust.tiley = 1; dust.tilex = 14;
 			dust.addBehaviour(new BounceBehaviour(4));
 			dust.addRenderer(new SmallSpriteRenderer());
-			dust.addBehaviour(new TimeOutBehvaiour(100));
+			dust.addBehaviour(new TimeOutBehaviour(100));
 			toBeAddedToInert.Add(dust);
 		}
 		
@@ -406,7 +406,7 @@ namespace PlatformerPrototype
 			dust.tiley = 2; dust.tilex = 14;
 			dust.addBehaviour(new BounceBehaviour(4));
 			dust.addRenderer(new SmallSpriteRenderer());
-			dust.addBehaviour(new TimeOutBehvaiour(100));
+			dust.addBehaviour(new TimeOutBehaviour(100));
 			toBeAddedToInert.Add(dust);
 		}
 		
@@ -419,11 +419,11 @@ namespace PlatformerPrototype
 			// height, and moves with yv in 0..3.
 			dust.yv = (float)r.NextDouble() * 3f;
 			dust.tiley = 2; dust.tilex = 14;
-			VeclocityBehaviour vb = new VeclocityBehaviour(false);
+			VelocityBehaviour vb = new VelocityBehaviour(false);
 			dust.addBehaviour(vb);
 			dust.addBehaviour(new DriftBehaviour(true));
 			dust.addRenderer(new SmallSpriteRenderer());
-			dust.addBehaviour(new TimeOutBehvaiour(100));
+			dust.addBehaviour(new TimeOutBehaviour(100));
 			toBeAddedToInert.Add(dust);
 		}
 		
@@ -438,7 +438,7 @@ namespace PlatformerPrototype
 				dust.tiley = 0; dust.tilex = 13 + (r.NextDouble() > 0.5 ? 0 : 1);
 				dust.addBehaviour(new BounceBehaviour(4));
 				dust.addRenderer(new SmallSpriteRenderer());
-				dust.addBehaviour(new TimeOutBehvaiour(100));
+				dust.addBehaviour(new TimeOutBehaviour(100));
 				toBeAddedToInert.Add(dust);
 			}
 		}
@@ -451,9 +451,9 @@ namespace PlatformerPrototype
 			bling.xv = player.xv / 5f + r.Next(-1, 1);
 			bling.yv = player.yv / 5f + r.Next(-1, 1);
 			bling.tiley = 0; bling.tilex = 13 + (r.NextDouble() > 0.5 ? 0 : 1);
-			bling.addBehaviour(new VeclocityBehaviour(true));
+			bling.addBehaviour(new VelocityBehaviour(true));
 			bling.addRenderer(new SmallSpriteRenderer());
-			bling.addBehaviour(new TimeOutBehvaiour(10));
+			bling.addBehaviour(new TimeOutBehaviour(10));
 			toBeAddedToInert.Add(bling);
 		}
 		
@@ -467,7 +467,7 @@ namespace PlatformerPrototype
 			// The ghost is drawn facing the opposite way to the player.
 			ghost.faceLeft = !player.faceLeft;
 			ghost.yflip = player.yflip;
-			ghost.addBehaviour(new TimeOutBehvaiour(15));
+			ghost.addBehaviour(new TimeOutBehaviour(15));
 			ghost.addRenderer(new AnimatedSpriteRenderer());
 			toBeAddedToInert.Add(ghost);
 		}
@@ -482,7 +482,7 @@ namespace PlatformerPrototype
 			ghost.invunerable = i;
 			ghost.faceLeft = !player.faceLeft;
 			ghost.yflip = player.yflip;
-			ghost.addBehaviour(new TimeOutBehvaiour(i));
+			ghost.addBehaviour(new TimeOutBehaviour(i));
 			ghost.addRenderer(new AnimatedSpriteRenderer());
 			toBeAddedToInert.Add(ghost);
 		}
@@ -501,7 +501,7 @@ namespace PlatformerPrototype
 			b.collectValue = 2;
 			b.addBehaviour(new BounceBehaviour(32));
 			b.addRenderer(new AnimatedSpriteRenderer());
-			b.addBehaviour(new TimeOutBehvaiour(300));
+			b.addBehaviour(new TimeOutBehaviour(300));
 			
 			collectables.Add(b);
 		}
@@ -518,7 +518,7 @@ namespace PlatformerPrototype
 			b.collectValue = 6;
 			b.addBehaviour(new BounceBehaviour(32));
 			b.addRenderer(new AnimatedSpriteRenderer());
-			b.addBehaviour(new TimeOutBehvaiour(300));
+			b.addBehaviour(new TimeOutBehaviour(300));
 			
 			collectables.Add(b);
 		}
@@ -533,7 +533,7 @@ namespace PlatformerPrototype
 			b.frameMax = 1;
 			b.addBehaviour(new BounceBehaviour(16));
 			b.addRenderer(new AnimatedSpriteRenderer());
-			b.addBehaviour(new TimeOutBehvaiour(100));
+			b.addBehaviour(new TimeOutBehaviour(100));
 			toBeAddedToInert.Add(b);
 			
 			b = new Entity(32, 32);
@@ -548,7 +548,7 @@ namespace PlatformerPrototype
 			b.faceLeft = !b.faceLeft;
 			b.addBehaviour(new BounceBehaviour(32));
 			b.addRenderer(new AnimatedSpriteRenderer());
-			b.addBehaviour(new TimeOutBehvaiour(100));
+			b.addBehaviour(new TimeOutBehaviour(100));
 			toBeAddedToInert.Add(b);
 		}
 		
@@ -571,7 +571,7 @@ namespace PlatformerPrototype
 			dust.tiley = b ? 3 : 0; dust.tilex = 13;
 			dust.addBehaviour(new BounceBehaviour(4));
 			dust.addRenderer(new SmallSpriteRenderer());
-			dust.addBehaviour(new TimeOutBehvaiour(40));
+			dust.addBehaviour(new TimeOutBehaviour(40));
 			toBeAddedToInert.Add(dust);
 		}
 		
@@ -584,7 +584,7 @@ namespace PlatformerPrototype
 			dust.tiley = 1; dust.tilex = 12;
 			dust.addBehaviour(new BounceBehaviour(4));
 			dust.addRenderer(new SmallSpriteRenderer());
-			dust.addBehaviour(new TimeOutBehvaiour(80));
+			dust.addBehaviour(new TimeOutBehaviour(80));
 			toBeAddedToInert.Add(dust);
 		}
 		
@@ -606,7 +606,7 @@ namespace PlatformerPrototype
 			}
 			bullet.tiley = 5; bullet.tilex = 7;
 			bullet.frameMax = 1;
-			bullet.addBehaviour(new VeclocityBehaviour(false));
+			bullet.addBehaviour(new VelocityBehaviour(false));
 			bullet.addBehaviour(new DiesOnGroundBehaviour());
 			bullet.addBehaviour(new SparkleBehaviour(2, 0));
 			AnimatedSpriteRenderer asr = new AnimatedSpriteRenderer();
@@ -614,7 +614,7 @@ namespace PlatformerPrototype
 			asr.render_w = 32;
 			asr.useRenderWidth = true;
 			bullet.addRenderer(asr);
-			bullet.addBehaviour(new TimeOutBehvaiour(120));
+			bullet.addBehaviour(new TimeOutBehaviour(120));
 			// Enemy shots go into guys rather than bullets.
 			toBeAddedToGuys.Add(bullet);	
 		}
@@ -633,9 +633,9 @@ namespace PlatformerPrototype
 			}
 			bullet.tiley = 4; bullet.tilex = 8;
 			bullet.frameMax = 4;
-			bullet.addBehaviour(new VeclocityBehaviour(true));
+			bullet.addBehaviour(new VelocityBehaviour(true));
 			// This projectile shoots further faces and lives only 11 frames.
-			bullet.addBehaviour(new ShootFacesAtPlayerBehvaiour(10, 0, true));
+			bullet.addBehaviour(new ShootFacesAtPlayerBehaviour(10, 0, true));
 			bullet.addBehaviour(new DiesOnGroundBehaviour());
 			bullet.addBehaviour(new SparkleBehaviour(2, 0));
 			AnimatedSpriteRenderer asr = new AnimatedSpriteRenderer();
@@ -643,7 +643,7 @@ namespace PlatformerPrototype
 			asr.render_w = 32;
 			asr.useRenderWidth = true;
 			bullet.addRenderer(asr);
-			bullet.addBehaviour(new TimeOutBehvaiour(11));
+			bullet.addBehaviour(new TimeOutBehaviour(11));
 			toBeAddedToGuys.Add(bullet);	
 		}
 		
@@ -655,7 +655,7 @@ namespace PlatformerPrototype
 			bullet.xv = r.Next(-4, 4);
 			bullet.tiley = 5; bullet.tilex = 7;
 			bullet.frameMax = 1;
-			bullet.addBehaviour(new VeclocityBehaviour(false));
+			bullet.addBehaviour(new VelocityBehaviour(false));
 			if(bounce)
 				bullet.addBehaviour(new BounceBehaviour(8));
 			bullet.addBehaviour(new DiesOnGroundBehaviour());
@@ -665,7 +665,7 @@ namespace PlatformerPrototype
 			asr.render_w = 32;
 			asr.useRenderWidth = true;
 			bullet.addRenderer(asr);
-			bullet.addBehaviour(new TimeOutBehvaiour(120));
+			bullet.addBehaviour(new TimeOutBehaviour(120));
 			toBeAddedToGuys.Add(bullet);	
 				
 		}
@@ -686,7 +686,7 @@ namespace PlatformerPrototype
 				
 				bullet.tiley = 5; bullet.tilex = 7;
 				bullet.frameMax = 1;
-				bullet.addBehaviour(new VeclocityBehaviour(false));
+				bullet.addBehaviour(new VelocityBehaviour(false));
 				bullet.addBehaviour(new DiesOnGroundBehaviour());
 				bullet.addBehaviour(new SparkleBehaviour(2, 0));
 				AnimatedSpriteRenderer asr = new AnimatedSpriteRenderer();
@@ -694,7 +694,7 @@ namespace PlatformerPrototype
 				asr.render_w = 32;
 				asr.useRenderWidth = true;
 				bullet.addRenderer(asr);
-				bullet.addBehaviour(new TimeOutBehvaiour(120));
+				bullet.addBehaviour(new TimeOutBehaviour(120));
 				toBeAddedToInert.Add(bullet);	
 				
 			}
@@ -714,11 +714,11 @@ namespace PlatformerPrototype
 				
 				bullet.tiley = 5; bullet.tilex = 7;
 				bullet.frameMax = 1;
-				bullet.addBehaviour(new VeclocityBehaviour(false));
+				bullet.addBehaviour(new VelocityBehaviour(false));
 				bullet.addBehaviour(new SparkleBehaviour(2, 0));
 				// This smaller burst has no renderer and no ground death, and it times out after
 				// 18 frames.
-				bullet.addBehaviour(new TimeOutBehvaiour(18));
+				bullet.addBehaviour(new TimeOutBehaviour(18));
 				toBeAddedToInert.Add(bullet);	
 				
 			}
@@ -737,7 +737,7 @@ namespace PlatformerPrototype
 			
 			bullet.tiley = 5; bullet.tilex = 7;
 			bullet.frameMax = 1;
-			bullet.addBehaviour(new VeclocityBehaviour(false));
+			bullet.addBehaviour(new VelocityBehaviour(false));
 			bullet.addBehaviour(new DiesOnGroundBehaviour());
 			bullet.addBehaviour(new SparkleBehaviour(2, 0));
 			AnimatedSpriteRenderer asr = new AnimatedSpriteRenderer();
@@ -745,7 +745,7 @@ namespace PlatformerPrototype
 			asr.render_w = 32;
 			asr.useRenderWidth = true;
 			bullet.addRenderer(asr);
-			bullet.addBehaviour(new TimeOutBehvaiour(120));
+			bullet.addBehaviour(new TimeOutBehaviour(120));
 			toBeAddedToInert.Add(bullet);	
 			
 		}
@@ -764,7 +764,7 @@ namespace PlatformerPrototype
 				bullet.tiley = monster.tiley * 2 + i / 2; bullet.tilex = monster.tilex * 2 + i % 2 ;
 				bullet.addBehaviour(new BounceBehaviour(16));
 				bullet.addRenderer(new SmallSpriteRenderer());
-				bullet.addBehaviour(new TimeOutBehvaiour(80));
+				bullet.addBehaviour(new TimeOutBehaviour(80));
 				toBeAddedToInert.Add(bullet);	
 			}	
 		}
@@ -789,10 +789,10 @@ namespace PlatformerPrototype
 				// Player shots start 16 pixels ahead of the player, travel at 15, and deal 20
 				// damage each.
 				bullet.dammage = 20;
-				bullet.addBehaviour(new VeclocityBehaviour(false));
+				bullet.addBehaviour(new VelocityBehaviour(false));
 				bullet.addBehaviour(new BulletBehaviour());
 				bullet.addRenderer(new SmallSpriteRenderer());
-				bullet.addBehaviour(new TimeOutBehvaiour(80));
+				bullet.addBehaviour(new TimeOutBehaviour(80));
 				toBeAddedToBullets.Add(bullet);	
 			}
 		}
@@ -851,7 +851,7 @@ namespace PlatformerPrototype
 			b.tiley = 11; b.tilex = 22;
 			b.addBehaviour(new BounceBehaviour(4));
 			b.addRenderer(new SmallSpriteRenderer());
-			b.addBehaviour(new TimeOutBehvaiour(100));
+			b.addBehaviour(new TimeOutBehaviour(100));
 			toBeAddedToInert.Add(b);
 		}
 		

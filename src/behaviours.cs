@@ -258,12 +258,12 @@ namespace PlatformerPrototype
     /// The start value must be below the rate, or ++count passes the rate and the entity never
     /// fires.
     /// </summary>
-    public class ShootAtPlayerBehvaiour : Behaviour {
+    public class ShootAtPlayerBehaviour : Behaviour {
         public int number = 1;
         int rate;
         int count;
         bool atPlayer;
-        public ShootAtPlayerBehvaiour(int rate, int start, bool atPlayer) {
+        public ShootAtPlayerBehaviour(int rate, int start, bool atPlayer) {
             this.rate = rate;
             this.count = start;
             this.atPlayer = atPlayer;
@@ -434,8 +434,8 @@ namespace PlatformerPrototype
         }
     }
     
-    public class OpensBookBehvaiour : Behaviour {
-        public OpensBookBehvaiour() {}
+    public class OpensBookBehaviour : Behaviour {
+        public OpensBookBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
                 if(e.instersects(w.player)) {
@@ -460,8 +460,8 @@ namespace PlatformerPrototype
         }
     }
     
-    public class OpensMapBehvaiour : Behaviour {
-        public OpensMapBehvaiour() {}
+    public class OpensMapBehaviour : Behaviour {
+        public OpensMapBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
                 if(e.instersects(w.player)) {
@@ -632,14 +632,14 @@ namespace PlatformerPrototype
     
     
     /// <summary>
-    /// Same timing rules as ShootAtPlayerBehvaiour, but fires faces.
+    /// Same timing rules as ShootAtPlayerBehaviour, but fires faces.
     /// </summary>
-    public class ShootFacesAtPlayerBehvaiour : Behaviour {
+    public class ShootFacesAtPlayerBehaviour : Behaviour {
         public int number = 1;
         int rate;
         int count;
         bool atPlayer;
-        public ShootFacesAtPlayerBehvaiour(int rate, int start, bool atPlayer) {
+        public ShootFacesAtPlayerBehaviour(int rate, int start, bool atPlayer) {
             this.rate = rate;
             this.count = start;
             this.atPlayer = atPlayer;

@@ -38,7 +38,7 @@ namespace PlatformerPrototype.Tests
 		[Fact]
 		public void BookTurnsPagesAndClosesOnStart ()
 		{
-			Open<OpensBookBehvaiour> (-1, I18N.getString (I18N.BOOK_SPLASH).Length, new[] { "", "right", "" }.Concat (StartPressed).ToArray ());
+			Open<OpensBookBehaviour> (-1, I18N.getString (I18N.BOOK_SPLASH).Length, new[] { "", "right", "" }.Concat (StartPressed).ToArray ());
 
 			string screen = Game.Screen.ToString ();
 			Assert.Contains ("THE BOOK OF WORLDS | PAGE 1 > | " + Shown (I18N.CLOSE_BOOK) + " | " + Shown (I18N.LESSON_0), screen);
@@ -60,7 +60,7 @@ namespace PlatformerPrototype.Tests
 		[Fact]
 		public void RadarMapShowsItsKeyAndReturnsToTheLevelOnStart ()
 		{
-			World w = Open<OpensMapBehvaiour> (1, I18N.getString (I18N.MAP_INTRO).Length, new[] { "" }.Concat (StartPressed).ToArray ());
+			World w = Open<OpensMapBehaviour> (1, I18N.getString (I18N.MAP_INTRO).Length, new[] { "" }.Concat (StartPressed).ToArray ());
 
 			string screen = Game.Screen.ToString ();
 			Assert.Contains ("| ORB | EXIT | MEMORY CARD | YOU | PRESS START\n", screen);

@@ -53,7 +53,7 @@ namespace PlatformerPrototype.Tests
 			w.update ();
 			// Door 2 and the battle door open.
 			Assert.Equal (3, Doors (w));
-			Assert.DoesNotContain (w.inert, e => e.mind.Any (b => b is OpensMapBehvaiour));
+			Assert.DoesNotContain (w.inert, e => e.mind.Any (b => b is OpensMapBehaviour));
 		}
 
 		[Fact]
@@ -62,8 +62,8 @@ namespace PlatformerPrototype.Tests
 			for (int level = 1; level <= 8; level++) {
 				World w = Game.InLevel (level, new GameState (5));
 				Assert.Contains (w.guys, g => g.y == w.starty && g.mind.Any (b => b is PlatformCrawlerBehaviour));
-				Assert.Contains (w.guys, g => g.w < 100 && g.mind.Any (b => b is DriftBehaviour || b is ShootAtPlayerBehvaiour));
-				Assert.Contains (w.inert, e => e.mind.Any (b => b is OpensMapBehvaiour) && e.x - w.startx < 64);
+				Assert.Contains (w.guys, g => g.w < 100 && g.mind.Any (b => b is DriftBehaviour || b is ShootAtPlayerBehaviour));
+				Assert.Contains (w.inert, e => e.mind.Any (b => b is OpensMapBehaviour) && e.x - w.startx < 64);
 				Assert.Equal (level >= 4, w.guys.Any (g => g.w == 100));
 			}
 		}

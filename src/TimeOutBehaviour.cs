@@ -2,11 +2,11 @@ using System.Collections.Generic;
 
 namespace PlatformerPrototype
 {
-	public class TimeOutBehvaiour : Behaviour
+	public class TimeOutBehaviour : Behaviour
 	{
 		int timeout = 0;
 		int flashFrom = 0;
-		public TimeOutBehvaiour (int to)
+		public TimeOutBehaviour (int to)
 		{
 			timeout = to;
 			flashFrom = to / 4;

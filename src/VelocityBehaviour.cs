@@ -2,10 +2,10 @@ using System.Collections.Generic;
 
 namespace PlatformerPrototype
 {
-	public class VeclocityBehaviour : Behaviour
+	public class VelocityBehaviour : Behaviour
 	{
 		bool decay = true;
-		public VeclocityBehaviour (bool decay)
+		public VelocityBehaviour (bool decay)
 		{
 			this.decay = decay;
 		}
