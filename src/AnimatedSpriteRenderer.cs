@@ -20,7 +20,7 @@ namespace PlatformerPrototype
 		{
 			frame++;
 			// While invulnerable the sprite is skipped on every other draw, so it blinks.
-			if (e.invunerable > 0 && (frame % 2) == 0) {
+			if (e.invulnerable > 0 && (frame % 2) == 0) {
 				
 			} else {
 				int w, h;

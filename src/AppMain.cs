@@ -20,7 +20,7 @@ namespace PlatformerPrototype
 		// Size of a single tile
 		public const int tile_s = 16;
 
-		// The stated reolution of the app
+		// The stated resolution of the app
 		public static int width;
 		public static int height;
 
@@ -48,7 +48,7 @@ namespace PlatformerPrototype
 		// Main player entity
 		public static Entity player;
 
-		// Backgorund map
+		// Background map
 		public static TiledMax.Map m;
 
 		public static BgmPlayer bgmPlayer = null;
@@ -89,7 +89,7 @@ namespace PlatformerPrototype
 
 		private static string PREFIX = "/Documents/save";
 
-		private static string SUFFEX = ".txt";
+		private static string SUFFIX = ".txt";
 
 		private static int lineCount = 41;
 
@@ -375,8 +375,8 @@ namespace PlatformerPrototype
 			w.sdCount = 0;
 			w.sdCollected = 0;
 
-			w.baloonCount = 0;
-			w.baloonCollected = 0;
+			w.balloonCount = 0;
+			w.balloonCollected = 0;
 
 			for(int y = 0; y < w.level.Height; y++) {
 				for(int x = 0; x < w.level.Width; x++) {
@@ -406,7 +406,7 @@ namespace PlatformerPrototype
 							c.addBehaviour (new BobBehaviour());
 							break;
 						case 11:
-							w.baloonCount++;
+							w.balloonCount++;
 							c.tiley = 5;
 							c.tilex = 8;
 							c.collectValue = 5;
@@ -540,9 +540,9 @@ namespace PlatformerPrototype
 							c.addBehaviour (new LoadsLevelBehaviour (1));
 							w.inert.Add (c);
 
-							// A door whose level has all balloons is passed to baloonCompleted as
+							// A door whose level has all balloons is passed to balloonCompleted as
 							// well.
-							if (w.gameState.levelData [0, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+							if (w.gameState.levelData [0, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 
 							continue;
 						case 42:
@@ -553,7 +553,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (2));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [1, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [1, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -570,7 +570,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (3));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [2, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [2, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -587,7 +587,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (4));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [3, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [3, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -604,7 +604,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (5));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [4, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [4, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -622,7 +622,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (6));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [5, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [5, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -639,7 +639,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (7));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [6, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [6, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -656,7 +656,7 @@ namespace PlatformerPrototype
 								c.addBehaviour (new LoadsLevelBehaviour (8));
 								w.inert.Add (c);
 
-								if (w.gameState.levelData [7, GameState.HAS_ALL_BALOONS]) w.baloonCompleted (c);
+								if (w.gameState.levelData [7, GameState.HAS_ALL_BALLOONS]) w.balloonCompleted (c);
 							} else {
 								c.tiley = 3;
 								c.tilex = 6;
@@ -986,13 +986,13 @@ namespace PlatformerPrototype
 			}
 			th.drawCenter (displayText, offscreenWidth / 2, offscreenHeight - 64, Vector4.One, s);
 
-			// Draw baloonar
+			// Draw the memory card and balloon counts
 			if (w.currentLevelNumber != -1) {
 				drawTile32 (0, offscreenHeight - 32, 32, 32, 0, 5, w.spriteList);
 				th.drawStringTopLeft ("X" + (w.sdCount - w.sdCollected), 32, offscreenHeight - 19, Vector4.One, s);
 
 				drawTile32 (offscreenWidth - 32, offscreenHeight - 32, 32, 32, 8, 5, w.spriteList);
-				th.drawStringTopRight ((w.baloonCount - w.baloonCollected) + "X", offscreenWidth - 32, offscreenHeight - 19, Vector4.One, s);
+				th.drawStringTopRight ((w.balloonCount - w.balloonCollected) + "X", offscreenWidth - 32, offscreenHeight - 19, Vector4.One, s);
 			}
 		}
 
@@ -1145,7 +1145,7 @@ namespace PlatformerPrototype
 				lines [9 + i] = "" + state.levelData [i % 8, i / 8];
 			}
 
-			File.WriteAllLines (PREFIX + state.stateNumber + SUFFEX, lines);
+			File.WriteAllLines (PREFIX + state.stateNumber + SUFFIX, lines);
 		}
 
 		/// <summary>
@@ -1155,11 +1155,11 @@ namespace PlatformerPrototype
 		public static GameState loadState(int save) {
 			GameState state = new GameState (save);
 
-			if (!File.Exists (PREFIX + save + SUFFEX)) {
+			if (!File.Exists (PREFIX + save + SUFFIX)) {
 				return state;
 			}
 
-			string[] lines = File.ReadAllLines (PREFIX + save + SUFFEX);
+			string[] lines = File.ReadAllLines (PREFIX + save + SUFFIX);
 
 			if (lines.Length != lineCount) return state;
 
@@ -1357,7 +1357,7 @@ namespace PlatformerPrototype
 					th.drawCenter((pos != 0 ? "< " : "") + I18N.getString(63) + (1 + pos) + (pos != 15 ? " >" : ""), offscreenWidth / 2, 56, eyeCatching, scene);
 					// Pages 0-7 check each level's completed flag and pages 8-15 its all-balloons
 					// flag. Locked pages use the thc font, unlocked ones th.
-					TextHandler tz = world.gameState.levelData[pos % 8, (pos > 7 ? GameState.HAS_ALL_BALOONS : GameState.HAS_ALL_COMPLETED)] ? th : thc;
+					TextHandler tz = world.gameState.levelData[pos % 8, (pos > 7 ? GameState.HAS_ALL_BALLOONS : GameState.HAS_ALL_COMPLETED)] ? th : thc;
 
 					int lx = 48;
 					int ly = 80;
@@ -2098,7 +2098,7 @@ namespace PlatformerPrototype
 		/// Draws one save slot row. Rows are 64 pixels apart. The slot label uses digit tile 19 +
 		/// pos + 1, so it shows 1 to 3.
 		/// </summary>
-		public static void drawGameState(bool hilighted, bool selected, int state, GameState gs, int pos, RawSpriteTileList loadlist, RawSpriteTileList loadlistbig, Scene s) {
+		public static void drawGameState(bool highlighted, bool selected, int state, GameState gs, int pos, RawSpriteTileList loadlist, RawSpriteTileList loadlistbig, Scene s) {
 
 			long score = gs.score;
 
@@ -2107,7 +2107,7 @@ namespace PlatformerPrototype
 
 			drawTile16 (48, 32 + pox, tile_s, tile_s, 19 + pos + 1, 2, loadlist);
 
-			if (hilighted) {
+			if (highlighted) {
 				drawTile16 (32, 32 + pox, tile_s, tile_s, 18, 2, loadlist);
 
 				if (selected) {

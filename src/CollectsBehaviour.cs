@@ -22,7 +22,7 @@ namespace PlatformerPrototype
 		{
 			foreach(Entity en in w.collectables){
 				// Invulnerable collectables can't be picked up yet.
-				if((!en.collected && en.invunerable == 0) && en.instersects(e)){
+				if((!en.collected && en.invulnerable == 0) && en.intersects(e)){
 					// Only one Bounce or Bob behaviour is removed, and the loop breaks right after
 					// so the list isn't changed mid-enumeration.
 					foreach(var x in en.mind){
@@ -128,8 +128,8 @@ namespace PlatformerPrototype
 						w.licky(w.player);
 						break;
 					case 5:
-						w.baloonCollected++;
-						if(w.baloonCollected == w.baloonCount){
+						w.balloonCollected++;
+						if(w.balloonCollected == w.balloonCount){
 							w.faceAppearBearded(w.player, I18N.getString(60),w.currentLevelNumber == -2);
 						}
 						AppMain.gulp.Play();

@@ -13,14 +13,14 @@ namespace PlatformerPrototype
 		public bool yflip = false;
 		public bool collected = false;
 		public bool freeze = false;
-		public int invunerable = 0;
+		public int invulnerable = 0;
 		public String s = null;
 		public int collectValue = 0;
 		public int tilex,tiley;
 		public int frame,frameMax;
 		public int ioffset;
 		public float foffset;
-		public float rot,xv,yv,x,y,health,dammage;
+		public float rot,xv,yv,x,y,health,damage;
 		
 		private static Random r = new Random();
 
@@ -45,7 +45,7 @@ namespace PlatformerPrototype
 			mind.Add (b);
 		}
 		
-		public bool instersects(Entity e){
+		public bool intersects(Entity e){
 			float x1 = e.x-e.w/2;
 			float x2 = x-w/2;
 			float y1 = e.y-e.h/2;
@@ -77,8 +77,8 @@ namespace PlatformerPrototype
 			List<Behaviour> removeBehaviours = new List<Behaviour>();
 			
 			// Invulnerability counts down one per update and stops at zero.
-			if(invunerable > 0)
-				invunerable--;
+			if(invulnerable > 0)
+				invulnerable--;
 
 			foreach(Behaviour b in mind){
 				b.Perform (this,w,removeBehaviours,removeEntity);
@@ -95,7 +95,7 @@ namespace PlatformerPrototype
 			screen.y = w.yoffset + screen.h/2;
 			
 			foreach(Entity e in el){
-				if(screen.instersects(e))
+				if(screen.intersects(e))
 					e.draw (w);
 			}
 		}

@@ -7,7 +7,7 @@ namespace PlatformerPrototype
 		/// Indexes for the second dimension of levelData.
 		/// </summary>
 		public static int HAS_ALL_COMPLETED = 0;
-		public static int HAS_ALL_BALOONS = 1;
+		public static int HAS_ALL_BALLOONS = 1;
 		public static int HAS_ALL_ORB = 2;
 		
 		public int stateNumber = -1;

@@ -18,7 +18,7 @@ namespace PlatformerPrototype
 		{
 			if(e.collected)return;
 			frame ++;
-			if(e.invunerable > 0 && (frame %2)==0){
+			if(e.invulnerable > 0 && (frame %2)==0){
 				
 			}else{
 				int x, y;

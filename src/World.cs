@@ -26,8 +26,8 @@ namespace PlatformerPrototype
 
 		public int sdCount = 0;
 		public int sdCollected = 0;
-		public int baloonCount = 0;
-		public int baloonCollected = 0;
+		public int balloonCount = 0;
+		public int balloonCollected = 0;
 		
 		public int currentLevelNumber = -1;
 
@@ -90,7 +90,7 @@ namespace PlatformerPrototype
 			asr.render_w = 32;
 			monster.addRenderer(asr);
 			monster.frameMax = 1;
-			monster.invunerable = 15;
+			monster.invulnerable = 15;
 			
 			// Enemy variety grows with battle time: r.Next(max) picks cases 0..max-1, so under 30
 			// s only cases 0 and 1 appear, from 30 s cases 0..2, and max reaches its cap of 7 (all
@@ -463,7 +463,7 @@ namespace PlatformerPrototype
 			ghost.y = player.y;
 			ghost.tiley = 4; ghost.tilex = 1;
 			ghost.frameMax = 1;
-			ghost.invunerable = 15;
+			ghost.invulnerable = 15;
 			// The ghost is drawn facing the opposite way to the player.
 			ghost.faceLeft = !player.faceLeft;
 			ghost.yflip = player.yflip;
@@ -479,7 +479,7 @@ namespace PlatformerPrototype
 			ghost.tiley = 4; ghost.tilex = 1;
 			ghost.frameMax = 1;
 			// The same value i sets both the ghost's invulnerability and its lifetime in frames.
-			ghost.invunerable = i;
+			ghost.invulnerable = i;
 			ghost.faceLeft = !player.faceLeft;
 			ghost.yflip = player.yflip;
 			ghost.addBehaviour(new TimeOutBehaviour(i));
@@ -495,7 +495,7 @@ namespace PlatformerPrototype
 			b.yv = -8;
 			b.tiley = 2; b.tilex = 8;
 			b.frameMax = 1;
-			b.invunerable = 30;
+			b.invulnerable = 30;
 			// Unlike the other drops, this goes straight into collectables instead of a deferred
 			// list. A gunDrop pickup uses collectValue 6; this heart uses 2.
 			b.collectValue = 2;
@@ -514,7 +514,7 @@ namespace PlatformerPrototype
 			b.yv = -8;
 			b.tiley = 2; b.tilex = 6;
 			b.frameMax = 1;
-			b.invunerable = 30;
+			b.invulnerable = 30;
 			b.collectValue = 6;
 			b.addBehaviour(new BounceBehaviour(32));
 			b.addRenderer(new AnimatedSpriteRenderer());
@@ -575,7 +575,7 @@ namespace PlatformerPrototype
 			toBeAddedToInert.Add(dust);
 		}
 		
-		public void dammage(Entity bullet) {
+		public void damage(Entity bullet) {
 			Entity dust = new Entity(16, 16);
 			dust.x = bullet.x;
 			dust.y = bullet.y;		
@@ -788,7 +788,7 @@ namespace PlatformerPrototype
 				bullet.w = 16; bullet.h = 16;
 				// Player shots start 16 pixels ahead of the player, travel at 15, and deal 20
 				// damage each.
-				bullet.dammage = 20;
+				bullet.damage = 20;
 				bullet.addBehaviour(new VelocityBehaviour(false));
 				bullet.addBehaviour(new BulletBehaviour());
 				bullet.addRenderer(new SmallSpriteRenderer());
@@ -831,7 +831,7 @@ namespace PlatformerPrototype
 			toBeAddedToInert.Add(e);
 		}
 		
-		public void baloonCompleted(Entity door) { 
+		public void balloonCompleted(Entity door) { 
 			Entity e = new Entity(32,32);
 			e.x = door.x - 32;
 			e.y = door.y ;

@@ -56,7 +56,7 @@ namespace PlatformerPrototype
 				if(e.y>(w.level.Height+8)*16 | e.y<-128 | e.x>(w.level.Width+8)*16 | e.x<-128) {
 					// Any hit or fall clears the gun count and gives 50 frames of invulnerability.
 					w.gameState.guns = 0;
-					e.invunerable = 50;
+					e.invulnerable = 50;
 					
 					
 					// Broken hearts are always spent before whole hearts. A fall also moves the
@@ -82,16 +82,16 @@ namespace PlatformerPrototype
 				} else {
 					// While invulnerable, guy contact is ignored, but falling out of bounds is
 					// still checked above.
-					if(e.invunerable>0)
+					if(e.invulnerable>0)
 						return;
 					// Once a guy has taken a heart, the player is invulnerable, so other guys
 					// overlapping in the same frame take nothing.
 					foreach(Entity b in w.guys) {
-						if(e.invunerable>0) break;
+						if(e.invulnerable>0) break;
 						if(b==w.player) continue;
-						if(b.invunerable==0 && b.instersects(e)) {
+						if(b.invulnerable==0 && b.intersects(e)) {
 						    w.gameState.guns = 0;
-							e.invunerable = 50;
+							e.invulnerable = 50;
 							if(w.gameState.brokenHearts>0) {
 								AppMain.dropheart.Play();
 								w.gameState.brokenHearts-=1;
@@ -123,30 +123,30 @@ namespace PlatformerPrototype
         public IsHurtByBulletsBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             // Entities that are invulnerable or already at zero health ignore bullets.
-            if(e.invunerable>0 | e.health<=0) return;
+            if(e.invulnerable>0 | e.health<=0) return;
             // Hit bullets are collected here and removed after the loop, because w.bullets cannot
             // change while it is being enumerated.
             List<Entity> remove = new List<Entity>();
             foreach(Entity b in w.bullets) {
                 if(e.health<=0) break;
-                if(b.instersects(e)) {
+                if(b.intersects(e)) {
                     remove.Add(b);
-                    e.health -= b.dammage;
+                    e.health -= b.damage;
                     
                     
 					w.wallHit(b);
 					w.wallHit(b);
-					w.dammage(e);
-					w.dammage(e);
+					w.damage(e);
+					w.damage(e);
 					
 					AppMain.hit.Play();
 					
 					if(e.health<=0) {
 					    ler.Add(e);
-					    w.dammage(e);
-					    w.dammage(e);	
-						w.dammage(e);
-						w.dammage(e);	
+					    w.damage(e);
+					    w.damage(e);	
+						w.damage(e);
+						w.damage(e);	
 					    
 					    
 					    w.dead(e);
@@ -402,7 +402,7 @@ namespace PlatformerPrototype
         }
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
-                if(e.instersects(w.player)) {
+                if(e.intersects(w.player)) {
                     // Exits with -1 or 9 record completion for the current level. levelData is
                     // zero-based, so level n uses row n-1. Level 9 and levels at or below 0 record
                     // nothing.
@@ -412,7 +412,7 @@ namespace PlatformerPrototype
                                 
                             } else {
                                 if(w.sdCount==w.sdCollected) w.gameState.levelData[w.currentLevelNumber-1, GameState.HAS_ALL_COMPLETED] = true;
-                                if(w.baloonCount==w.baloonCollected) w.gameState.levelData[w.currentLevelNumber-1, GameState.HAS_ALL_BALOONS] = true;
+                                if(w.balloonCount==w.balloonCollected) w.gameState.levelData[w.currentLevelNumber-1, GameState.HAS_ALL_BALLOONS] = true;
                             } 
                         }
                     }
@@ -427,7 +427,7 @@ namespace PlatformerPrototype
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             // Toggles the player's gravity each frame they overlap. Without gameState.hasGravity,
             // the toggle does nothing.
-            if(w.gameState.hasGravity && w.grav && e.instersects(w.player)) {
+            if(w.gameState.hasGravity && w.grav && e.intersects(w.player)) {
                 w.player.yflip = !w.player.yflip;
                 AppMain.shift.Play();
             }
@@ -438,7 +438,7 @@ namespace PlatformerPrototype
         public OpensBookBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
-                if(e.instersects(w.player)) {
+                if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					// Every menu door first draws the loading screen, then opens its screen. The
 					// same pattern appears in the paddle ball, map and credits doors.
@@ -452,7 +452,7 @@ namespace PlatformerPrototype
         public OpensPaddleBallBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
-                if(e.instersects(w.player)) {
+                if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					AppMain.drawLoadingComplete(w, AppMain.scene, AppMain.th);
                     AppMain.drawPaddleBall(w, AppMain.m);
@@ -464,7 +464,7 @@ namespace PlatformerPrototype
         public OpensMapBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
-                if(e.instersects(w.player)) {
+                if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					AppMain.drawLoadingComplete(w, AppMain.scene, AppMain.th);
                     AppMain.selectRadah(w, AppMain.m);
@@ -553,7 +553,7 @@ namespace PlatformerPrototype
                }
            }
            
-           if(wo.player.instersects(e)) {
+           if(wo.player.intersects(e)) {
                bounce = true;
            }
            
@@ -591,7 +591,7 @@ namespace PlatformerPrototype
         public OpensCreditsBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(w.grav) 
-                if(e.instersects(w.player)) {
+                if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					AppMain.drawLoadingComplete(w, AppMain.scene, AppMain.th);
                     AppMain.drawCredits(w, AppMain.m);
@@ -600,26 +600,26 @@ namespace PlatformerPrototype
     }
 
     /// <summary>
-    /// Sets width and/or height to size plus a sine term of ±ammount. If a renderer is given, its
+    /// Sets width and/or height to size plus a sine term of ±amount. If a renderer is given, its
     /// render size changes instead of the entity's collision size.
     /// </summary>
     public class PulseBehaviour : Behaviour {
         float variable;
         bool h;
         bool v;
-        int ammount;
+        int amount;
         float size;
         AnimatedSpriteRenderer anim = null;
-        public PulseBehaviour(AnimatedSpriteRenderer anim, int size, int ammount, bool v, bool h) {
+        public PulseBehaviour(AnimatedSpriteRenderer anim, int size, int amount, bool v, bool h) {
             this.anim = anim;
-            this.ammount = ammount;
+            this.amount = amount;
             this.v = v;
             this.h = h;
             this.size = size;
         }
     
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
-            variable = (float) Math.Sin(e.foffset + w.floater) * ammount;
+            variable = (float) Math.Sin(e.foffset + w.floater) * amount;
             if(anim!=null) {
                 if(h) anim.render_w = (int) (size + variable);
                 if(v) anim.render_h = (int) (size + variable);

@@ -29,7 +29,7 @@ namespace PlatformerPrototype.Tests
 			Assert.Equal (32, w.player.x);
 			Assert.Equal (224, w.player.y);
 			Assert.Equal (2, w.sdCount);
-			Assert.Equal (2, w.baloonCount);
+			Assert.Equal (2, w.balloonCount);
 			Assert.Equal (new[] { 3, 4, 4, 5, 5 }, w.collectables.Select (e => e.collectValue).OrderBy (v => v));
 			Assert.Equal (3, w.guys.Count);
 
@@ -108,7 +108,7 @@ namespace PlatformerPrototype.Tests
 			Assert.Equal (-1, w.currentLevelNumber);
 			Assert.Equal (44, w.level.Width);
 			Assert.True (w.gameState.levelData [0, GameState.HAS_ALL_COMPLETED]);
-			Assert.False (w.gameState.levelData [0, GameState.HAS_ALL_BALOONS]);
+			Assert.False (w.gameState.levelData [0, GameState.HAS_ALL_BALLOONS]);
 			Assert.True (AppMain.loadState (5).levelData [0, GameState.HAS_ALL_COMPLETED]);
 			File.Delete ("/Documents/save5.txt");
 		}
@@ -123,9 +123,9 @@ namespace PlatformerPrototype.Tests
 
 			Touch (w, guy);
 			Assert.Equal ((0, 3), (state.brokenHearts, state.hearts));
-			Assert.True (w.player.invunerable > 0);
+			Assert.True (w.player.invulnerable > 0);
 
-			w.player.invunerable = 0;
+			w.player.invulnerable = 0;
 			Touch (w, guy);
 			Assert.Equal (2, state.hearts);
 			Assert.Contains (w.collectables, e => e.collectValue == CollectsBehaviour.COLLECT_CRACKED_HEART);
@@ -134,7 +134,7 @@ namespace PlatformerPrototype.Tests
 			Entity other = w.guys.Last (g => g != w.player);
 			other.x = guy.x;
 			other.y = guy.y;
-			w.player.invunerable = 0;
+			w.player.invulnerable = 0;
 			Touch (w, guy);
 			Assert.Equal (1, state.hearts);
 		}
