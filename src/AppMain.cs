@@ -1005,7 +1005,7 @@ namespace PlatformerPrototype
 
 			s.RemoveAllChildren (true);
 
-			th.drawCenter (I18N.getString(0), offscreenWidth / 2, offscreenHeight / 2, Vector4.One, s);
+			th.drawCenter (I18N.getString(I18N.LOADING), offscreenWidth / 2, offscreenHeight / 2, Vector4.One, s);
 
 			Director.Instance.Update ();
 			Director.Instance.Render ();
@@ -1019,7 +1019,7 @@ namespace PlatformerPrototype
 
 			s.RemoveAllChildren (true);
 
-			th.drawCenter (I18N.getString(1), offscreenWidth / 2, offscreenHeight / 2, Vector4.One, s);
+			th.drawCenter (I18N.getString(I18N.JALSANEX_PRESENTS), offscreenWidth / 2, offscreenHeight / 2, Vector4.One, s);
 
 			Director.Instance.Update ();
 			Director.Instance.Render ();
@@ -1078,7 +1078,7 @@ namespace PlatformerPrototype
 				s.AddChild (rs_bg);
 				e.draw (tempWorld);
 
-				th.drawCenter (I18N.getString(2), offscreenWidth / 2, offscreenHeight / 3 * 2, Vector4.One, s);
+				th.drawCenter (I18N.getString(I18N.PRESS_START), offscreenWidth / 2, offscreenHeight / 3 * 2, Vector4.One, s);
 
 				Thread.Sleep (25);
 
@@ -1316,7 +1316,7 @@ namespace PlatformerPrototype
 			blankFrame ();
 
 			string current = "";
-			string target = I18N.getString (3);
+			string target = I18N.getString (I18N.BOOK_SPLASH);
 
 			while (true) {
 				SystemEvents.CheckEvents ();
@@ -1353,8 +1353,8 @@ namespace PlatformerPrototype
 
 					drawTile32 (48, 20, 64, 64, (pos < 8 ? 4 : 7), 8, rs_sp);
 					drawTile32 (offscreenWidth - 32 - tile_s - 64, 20, 64, 64, (pos < 8 ? 4 : 7), 8, rs_sp);
-					th.drawCenter(I18N.getString(4), offscreenWidth / 2, 40, eyeCatching, scene);
-					th.drawCenter((pos != 0 ? "< " : "") + I18N.getString(63) + (1 + pos) + (pos != 15 ? " >" : ""), offscreenWidth / 2, 56, eyeCatching, scene);
+					th.drawCenter(I18N.getString(I18N.BOOK_TITLE), offscreenWidth / 2, 40, eyeCatching, scene);
+					th.drawCenter((pos != 0 ? "< " : "") + I18N.getString(I18N.PAGE) + (1 + pos) + (pos != 15 ? " >" : ""), offscreenWidth / 2, 56, eyeCatching, scene);
 					// Pages 0-7 check each level's completed flag and pages 8-15 its all-balloons
 					// flag. Locked pages use the thc font, unlocked ones th.
 					TextHandler tz = world.gameState.levelData[pos % 8, (pos > 7 ? GameState.HAS_ALL_BALLOONS : GameState.HAS_ALL_COMPLETED)] ? th : thc;
@@ -1362,56 +1362,56 @@ namespace PlatformerPrototype
 					int lx = 48;
 					int ly = 80;
 
-					th.drawStringTopLeft (I18N.getString(5), lx, offscreenHeight - 8 - 32 - 8, eyeCatching, scene);
+					th.drawStringTopLeft (I18N.getString(I18N.CLOSE_BOOK), lx, offscreenHeight - 8 - 32 - 8, eyeCatching, scene);
 
 					switch (pos) {
 						case 8:
-							tz.drawStringTopLeft (I18N.getString(6), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft (I18N.getString(I18N.STORY_0), lx, ly, eyeCatching, scene);
 							break;
 						case 9:
-							tz.drawStringTopLeft (I18N.getString(7), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft (I18N.getString(I18N.STORY_1), lx, ly, eyeCatching, scene);
 							break;
 						case 10:
-							tz.drawStringTopLeft(I18N.getString(8), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.STORY_2), lx, ly, eyeCatching, scene);
 							break;
 						case 11:
-							tz.drawStringTopLeft(I18N.getString(9), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.STORY_3), lx, ly, eyeCatching, scene);
 							break;
 						case 12:
-							tz.drawStringTopLeft(I18N.getString(10), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.STORY_4), lx, ly, eyeCatching, scene);
 							break;
 						case 13:
-							tz.drawStringTopLeft(I18N.getString(11), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.STORY_5), lx, ly, eyeCatching, scene);
 							break;
 						case 14:
-							tz.drawStringTopLeft(I18N.getString(12), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.STORY_6), lx, ly, eyeCatching, scene);
 							break;
 						case 15:
-							tz.drawStringTopLeft(I18N.getString(13), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.STORY_7), lx, ly, eyeCatching, scene);
 							break;
 						case 0:
-							tz.drawStringTopLeft(I18N.getString(14), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_0), lx, ly, eyeCatching, scene);
 							break;
 						case 1:
-							tz.drawStringTopLeft(I18N.getString(15), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_1), lx, ly, eyeCatching, scene);
 							break;
 						case 2:
-							tz.drawStringTopLeft(I18N.getString(16), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_2), lx, ly, eyeCatching, scene);
 							break;
 						case 3:
-							tz.drawStringTopLeft(I18N.getString(17), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_3), lx, ly, eyeCatching, scene);
 							break;
 						case 4:
-							tz.drawStringTopLeft(I18N.getString(18), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_4), lx, ly, eyeCatching, scene);
 							break;
 						case 5:
-							tz.drawStringTopLeft(I18N.getString(19), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_5), lx, ly, eyeCatching, scene);
 							break;
 						case 6:
-							tz.drawStringTopLeft(I18N.getString(20), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_6), lx, ly, eyeCatching, scene);
 							break;
 						case 7:
-							tz.drawStringTopLeft(I18N.getString(21), lx, ly, eyeCatching, scene);
+							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_7), lx, ly, eyeCatching, scene);
 							break;
 						default:
 							break;
@@ -1485,7 +1485,7 @@ namespace PlatformerPrototype
 			blankFrame ();
 
 			string current = "";
-			string target = I18N.getString (22);
+			string target = I18N.getString (I18N.BOUNCE_INTRO);
 			bool nextScreen = false;
 
 			float tx = 0;
@@ -1606,13 +1606,13 @@ namespace PlatformerPrototype
 						}
 					}
 
-					th.drawCenter(I18N.getString(25) + score, paddlex + w/2, starty + h/2, eyeCatching, scene);
-					th.drawCenter(I18N.getString(26) + pos, paddlex + w/2, starty + h/2 + 16, eyeCatching, scene);
+					th.drawCenter(I18N.getString(I18N.SCORE) + score, paddlex + w/2, starty + h/2, eyeCatching, scene);
+					th.drawCenter(I18N.getString(I18N.HIGH_SCORE) + pos, paddlex + w/2, starty + h/2 + 16, eyeCatching, scene);
 
 
 					if (tx == 0 && ty == 0) {
-						th.drawCenter (I18N.getString(66), paddlex + w / 2, starty + h / 2 + 32 + 8, eyeCatching, scene);
-						th.drawCenter (I18N.getString(67), paddlex + w / 2, starty + h / 2 + 32 + 16 + 8, eyeCatching, scene);
+						th.drawCenter (I18N.getString(I18N.BOUNCE_PLAY), paddlex + w / 2, starty + h / 2 + 32 + 8, eyeCatching, scene);
+						th.drawCenter (I18N.getString(I18N.BOUNCE_QUIT), paddlex + w / 2, starty + h / 2 + 32 + 16 + 8, eyeCatching, scene);
 					}
 				} else {
 					int offsetx = 48;
@@ -1655,7 +1655,7 @@ namespace PlatformerPrototype
 			blankFrame ();
 
 			string current = "";
-			string target = I18N.getString(23);
+			string target = I18N.getString(I18N.MAP_INTRO);
 
 			int w = 144;
 			int starty = 32;
@@ -1696,16 +1696,16 @@ namespace PlatformerPrototype
 					int rx = w + ww + 32;
 					int ly = 8;
 					drawTile32 (rx, starty + ly, swidth * 3, swidth * 3, 7, 9, rs_sp);
-					th.drawStringTopLeft (I18N.getString(68), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
+					th.drawStringTopLeft (I18N.getString(I18N.ORB), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
 					ly += 18;
 					drawTile32 (rx, starty + ly, swidth * 3, swidth * 3,  8, 9, rs_sp);
-					th.drawStringTopLeft (I18N.getString(69), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
+					th.drawStringTopLeft (I18N.getString(I18N.EXIT), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
 					ly += 18;
 					drawTile32 (rx, starty + ly, swidth * 3, swidth * 3, 6, 9, rs_sp);
-					th.drawStringTopLeft (I18N.getString(70), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
+					th.drawStringTopLeft (I18N.getString(I18N.MEMORY_CARD), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
 					ly += 18;
 					drawTile32 (rx, starty + ly, swidth * 3, swidth * 3, 5 + (t % 3), 9, rs_sp);
-					th.drawStringTopLeft (I18N.getString(71), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
+					th.drawStringTopLeft (I18N.getString(I18N.FOOL), rx + 8, starty + ly - 4, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
 
 					// Sweep effect: each frame shows layer-3 columns t, t+2, ... t+8, wrapping
 					// around the level width.
@@ -1733,7 +1733,7 @@ namespace PlatformerPrototype
 					drawTile32 (w + world.endx/tile_s * swidth, starty + world.endy/tile_s * swidth, swidth * 3, swidth * 3, 8, 9, rs_sp);
 
 
-					th.drawCenter(I18N.getString(2) , w + ww/2, offscreenHeight - 19, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
+					th.drawCenter(I18N.getString(I18N.PRESS_START) , w + ww/2, offscreenHeight - 19, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
 				} else {
 					int offsetx = 48;
 					int offsety = 40;
@@ -1774,17 +1774,17 @@ namespace PlatformerPrototype
 			string current = "";
 			// newHigh is read from world, so it must be set before this screen is shown.
 			string target = 
-			I18N.getString(24) + 
-			I18N.getString(25) + 
+			I18N.getString(I18N.BATTLE_OVER) + 
+			I18N.getString(I18N.SCORE) + 
 			world.gameState.battleScore + 
 			"\n" + 
-			I18N.getString(26) + 
+			I18N.getString(I18N.HIGH_SCORE) + 
 			world.gameState.highBattleScore + 
 			"\n" + 
-			I18N.getString(27) + 
-			(world.newHigh ? I18N.getString(64) : I18N.getString(65))
+			I18N.getString(I18N.ALSO) + 
+			(world.newHigh ? I18N.getString(I18N.NEW_HIGH) : I18N.getString(I18N.NO_NEW_HIGH))
 			+ "\n\n" +
-				I18N.getString(2);
+				I18N.getString(I18N.PRESS_START);
 
 			int w = 144;
 			int starty = 32;
@@ -1853,11 +1853,11 @@ namespace PlatformerPrototype
 
 			string current = "";
 			string target = 
-				I18N.getString(28) + 
-				I18N.getString(29) + 
+				I18N.getString(I18N.BATTLE_SPLASH) + 
+				I18N.getString(I18N.HIGH_SCORE_IS) + 
 				world.gameState.highBattleScore + 
 				"    \n" + 
-				I18N.getString(2);
+				I18N.getString(I18N.PRESS_START);
 
 			int w = 144;
 			int starty = 32;
@@ -1926,9 +1926,9 @@ namespace PlatformerPrototype
 			blankFrame ();
 
 			string current = "";
-			string target = I18N.getString(30);
+			string target = I18N.getString(I18N.CREDITS_SPLASH);
 
-			string target2 = I18N.getString(31);
+			string target2 = I18N.getString(I18N.CREDITS);
 
 			int w = 144;
 			int starty = 32;
@@ -1981,7 +1981,7 @@ namespace PlatformerPrototype
 						return;
 					}
 
-					th.drawCenter(I18N.getString(2), offscreenWidth / 2, offscreenHeight -19, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
+					th.drawCenter(I18N.getString(I18N.PRESS_START), offscreenWidth / 2, offscreenHeight -19, new Vector4(0.3f, 1f, 0.3f, 0.5f), scene);
 				} else {
 					int offsetx = 48;
 					int offsety = 40;
@@ -2081,9 +2081,9 @@ namespace PlatformerPrototype
 					return;
 				}
 
-				th.drawCenter (I18N.getString(32), offscreenWidth / 2, offscreenHeight / 3, Vector4.One, scene);
-				th.drawCenter (I18N.getString(33), offscreenWidth / 2, offscreenHeight / 2, Vector4.One, scene);
-				th.drawCenter (world.currentLevelNumber == -1 ? I18N.getString(34) : I18N.getString(35), offscreenWidth / 2, offscreenHeight / 2 + tile_s, Vector4.One, scene);
+				th.drawCenter (I18N.getString(I18N.PAUSED), offscreenWidth / 2, offscreenHeight / 3, Vector4.One, scene);
+				th.drawCenter (I18N.getString(I18N.CONTINUE), offscreenWidth / 2, offscreenHeight / 2, Vector4.One, scene);
+				th.drawCenter (world.currentLevelNumber == -1 ? I18N.getString(I18N.ESCAPE) : I18N.getString(I18N.ABANDON), offscreenWidth / 2, offscreenHeight / 2 + tile_s, Vector4.One, scene);
 				drawTile16 (offscreenWidth / 4 + 64, (offscreenHeight / 2) - 15 + state * tile_s, tile_s, tile_s, 18, 2, rs_bg);
 
 				Director.Instance.Update ();
@@ -2126,9 +2126,9 @@ namespace PlatformerPrototype
 				drawTile32 (24 + i * tile_s, 40 + pox, 32, 32, 7, 2, loadlistbig);
 			}
 
-			th.drawStringTopLeft (I18N.getString(36), 16 * 17, 32 + pox - 12, Vector4.One, s);
-			th.drawStringTopLeft (I18N.getString(37), 16 * 17, 48 + pox - 12, Vector4.One, s);
-			th.drawStringTopLeft (I18N.getString(38), 16 * 17, 64 + pox - 12, Vector4.One, s);
+			th.drawStringTopLeft (I18N.getString(I18N.LOAD), 16 * 17, 32 + pox - 12, Vector4.One, s);
+			th.drawStringTopLeft (I18N.getString(I18N.CANCEL), 16 * 17, 48 + pox - 12, Vector4.One, s);
+			th.drawStringTopLeft (I18N.getString(I18N.DELETE), 16 * 17, 64 + pox - 12, Vector4.One, s);
 
 		}
 

@@ -79,39 +79,39 @@ namespace PlatformerPrototype
 						switch(w.currentLevelNumber){
 						case 1:
 							w.gameState.hasGun = true;
-							w.faceAppear(w.player, I18N.getString(51), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_1), false);
 							break;
 						case 2:
 							w.gameState.hasWallJump = true;
-							w.faceAppear(w.player, I18N.getString(52), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_2), false);
 							break;
 						case 3:
 							w.gameState.hasShift = true;
-							w.faceAppear(w.player, I18N.getString(53), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_3), false);
 							break;
 						case 4:
 							w.gameState.hasGravity = true;
-							w.faceAppear(w.player, I18N.getString(54), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_4), false);
 							break;
 						case 5:
 							w.gameState.maxHearts++;
 							w.gameState.hearts = w.gameState.maxHearts;
-							w.faceAppear(w.player, I18N.getString(55), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_5), false);
 							break;
 						case 6:
 							w.gameState.maxHearts++;
 							w.gameState.hearts = w.gameState.maxHearts;
-							w.faceAppear(w.player, I18N.getString(56), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_6), false);
 							break;
 						case 7:
 							w.gameState.maxHearts++;
 							w.gameState.hearts = w.gameState.maxHearts;
-							w.faceAppear(w.player, I18N.getString(57), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_7), false);
 							break;
 						case 8:
 							w.gameState.maxHearts++;
 							w.gameState.hearts = w.gameState.maxHearts;
-							w.faceAppear(w.player, I18N.getString(58), false);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_8), false);
 							break;
 						}
 						break;
@@ -121,7 +121,7 @@ namespace PlatformerPrototype
 						w.sdCollected++;
 						// The exit opens once all of this level's count are collected.
 						if(w.sdCollected == w.sdCount){
-							w.faceAppear(w.player, I18N.getString(59),w.currentLevelNumber == -2);
+							w.faceAppear(w.player, I18N.getString(I18N.STATEMENT_9),w.currentLevelNumber == -2);
 							AppMain.door.Play();
 							w.exitDoor();
 						}
@@ -130,7 +130,7 @@ namespace PlatformerPrototype
 					case 5:
 						w.balloonCollected++;
 						if(w.balloonCollected == w.balloonCount){
-							w.faceAppearBearded(w.player, I18N.getString(60),w.currentLevelNumber == -2);
+							w.faceAppearBearded(w.player, I18N.getString(I18N.STATEMENT_10),w.currentLevelNumber == -2);
 						}
 						AppMain.gulp.Play();
 						break;

@@ -216,29 +216,29 @@ namespace PlatformerPrototype
 				// levelData completion flags in order, so a later hint appears only once the
 				// earlier stage is completed.
 				if(currentLevelNumber == -3) {
-					faceAppearBearded(player, I18N.getString(39), false);
+					faceAppearBearded(player, I18N.getString(I18N.BATTLE_RULES), false);
 				} else if(currentLevelNumber == -1 && !gameState.levelData[0, GameState.HAS_ALL_COMPLETED]) {
-					faceAppear(player, I18N.getString(40), false);
+					faceAppear(player, I18N.getString(I18N.QUESTION_0), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[0, GameState.HAS_ALL_COMPLETED] && !gameState.hasGun) {
-					faceAppearBearded(player, I18N.getString(41), false);
+					faceAppearBearded(player, I18N.getString(I18N.QUESTION_1), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[0, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[1, GameState.HAS_ALL_COMPLETED]) {
-					faceAppearBearded(player, I18N.getString(42), false);
+					faceAppearBearded(player, I18N.getString(I18N.QUESTION_2), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[1, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[2, GameState.HAS_ALL_COMPLETED]) {
-					faceAppear(player, I18N.getString(43), false);
+					faceAppear(player, I18N.getString(I18N.QUESTION_3), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[2, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[3, GameState.HAS_ALL_COMPLETED]) {
-					faceAppearBearded(player, I18N.getString(44), false);
+					faceAppearBearded(player, I18N.getString(I18N.QUESTION_4), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[3, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[4, GameState.HAS_ALL_COMPLETED]) {
-					faceAppear(player, I18N.getString(45), false);
+					faceAppear(player, I18N.getString(I18N.QUESTION_5), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[4, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[5, GameState.HAS_ALL_COMPLETED]) {
-					faceAppearBearded(player, I18N.getString(46), false);
+					faceAppearBearded(player, I18N.getString(I18N.QUESTION_6), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[5, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[6, GameState.HAS_ALL_COMPLETED]) {
-					faceAppear(player, I18N.getString(47), false);
+					faceAppear(player, I18N.getString(I18N.QUESTION_7), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[6, GameState.HAS_ALL_COMPLETED] && !gameState.levelData[7, GameState.HAS_ALL_COMPLETED]) {
-					faceAppearBearded(player, I18N.getString(48), false);
+					faceAppearBearded(player, I18N.getString(I18N.QUESTION_8), false);
 				} else if(currentLevelNumber == -1 && gameState.levelData[7, GameState.HAS_ALL_COMPLETED]) {
-					faceAppearBearded(player, I18N.getString(49), false);
+					faceAppearBearded(player, I18N.getString(I18N.STATEMENT_0), false);
 				} else if(currentLevelNumber == 1 && !gameState.hasGun) {
-					faceAppear(player, I18N.getString(50), false);
+					faceAppear(player, I18N.getString(I18N.TUTORIAL), false);
 				}
 									
 				return true;
