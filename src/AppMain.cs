@@ -402,14 +402,14 @@ namespace PlatformerPrototype
 							w.sdCount++;
 							c.tiley = 5;
 							c.tilex = 0;
-							c.collectValue = 4;
+							c.collectValue = CollectsBehaviour.COLLECT_SD;
 							c.addBehaviour (new BobBehaviour());
 							break;
 						case 11:
 							w.balloonCount++;
 							c.tiley = 5;
 							c.tilex = 8;
-							c.collectValue = 5;
+							c.collectValue = CollectsBehaviour.COLLECT_BALLOON;
 							c.addBehaviour(new BobBehaviour());
 							break;
 						case 12:
@@ -467,13 +467,13 @@ namespace PlatformerPrototype
 							c.tiley = 9;
 							c.tilex = 0;
 							c.frameMax = 4;
-							c.collectValue = 3;
+							c.collectValue = CollectsBehaviour.COLLECT_ORB;
 							break;
 						case 105:
 							c.tiley = 2;
 							c.tilex = 7;
 							c.frameMax = 2;
-							c.collectValue = 1;
+							c.collectValue = CollectsBehaviour.COLLECT_HEART;
 							c.addBehaviour(new BobBehaviour());
 							break;
 						case 106:
@@ -483,7 +483,7 @@ namespace PlatformerPrototype
 							c.tiley = 2;
 							c.tilex = 6;
 							c.frameMax = 1;
-							c.collectValue = 6;
+							c.collectValue = CollectsBehaviour.COLLECT_GUN;
 							c.addBehaviour(new BobBehaviour());
 							break;
 						// Id 8 marks the start point. It moves the player there, records the
@@ -1723,9 +1723,9 @@ namespace PlatformerPrototype
 					}
 						
 					foreach(Entity e in world.collectables) {
-						// Only orbs (collectValue 3) and balloons (4) are marked on the radar.
-						if (e.collectValue == 3) drawTile32 (w + ((int)e.x / tile_s) * swidth, starty + (int)e.y / tile_s * swidth, swidth * 3, swidth * 3, 7, 9, rs_sp);
-						if (e.collectValue == 4) drawTile32 (w + ((int)e.x / tile_s) * swidth, starty + (int)e.y / tile_s * swidth, swidth * 3, swidth * 3, 6, 9, rs_sp);
+						// Only orbs and memory cards are marked on the radar.
+						if (e.collectValue == CollectsBehaviour.COLLECT_ORB) drawTile32 (w + ((int)e.x / tile_s) * swidth, starty + (int)e.y / tile_s * swidth, swidth * 3, swidth * 3, 7, 9, rs_sp);
+						if (e.collectValue == CollectsBehaviour.COLLECT_SD) drawTile32 (w + ((int)e.x / tile_s) * swidth, starty + (int)e.y / tile_s * swidth, swidth * 3, swidth * 3, 6, 9, rs_sp);
 					}
 
 					drawTile32 (w + ((int)world.player.x / tile_s) * swidth, starty + (int)world.player.y / tile_s * swidth, swidth * 3, swidth * 3, 5 + (t % 3), 9, rs_sp);

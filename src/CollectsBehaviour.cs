@@ -39,12 +39,12 @@ namespace PlatformerPrototype
 					en.addBehaviour(new CollectedBehaviour(e));
 					switch(en.collectValue){
 					// Guns are capped at 2.
-					case 6:
+					case COLLECT_GUN:
 						AppMain.gulp.Play();
 						if(w.gameState.guns < 2)
 							w.gameState.guns++;
 						break;
-					case 1:
+					case COLLECT_HEART:
 						// At full hearts the heart gives 20 score and returns, which also skips
 						// all later collectables this tick.
 						if(w.gameState.hearts >= w.gameState.maxHearts){
@@ -57,7 +57,7 @@ namespace PlatformerPrototype
 						AppMain.gulp.Play();
 						w.gameState.hearts++;
 						break;
-					case 2:
+					case COLLECT_CRACKED_HEART:
 						// A cracked heart adds score only when hearts and broken hearts already
 						// fill maxHearts; the sound plays either way.
 						if(w.gameState.brokenHearts + w.gameState.hearts >= w.gameState.maxHearts){
@@ -67,7 +67,7 @@ namespace PlatformerPrototype
 						}
 						AppMain.gulp.Play();
 						break;
-					case 3:
+					case COLLECT_ORB:
 						AppMain.orbget.Play();
 						w.gameState.brokenHearts = 0;
 						w.gameState.hearts = w.gameState.maxHearts;
@@ -115,7 +115,7 @@ namespace PlatformerPrototype
 							break;
 						}
 						break;
-					case 4:
+					case COLLECT_SD:
 						AppMain.gulp.Play();
 						AppMain.licky.Play();
 						w.sdCollected++;
@@ -127,7 +127,7 @@ namespace PlatformerPrototype
 						}
 						w.licky(w.player);
 						break;
-					case 5:
+					case COLLECT_BALLOON:
 						w.balloonCollected++;
 						if(w.balloonCollected == w.balloonCount){
 							w.faceAppearBearded(w.player, I18N.getString(I18N.STATEMENT_10),w.currentLevelNumber == -2);

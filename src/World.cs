@@ -498,7 +498,7 @@ namespace PlatformerPrototype
 			b.invulnerable = 30;
 			// Unlike the other drops, this goes straight into collectables instead of a deferred
 			// list. A gunDrop pickup uses collectValue 6; this heart uses 2.
-			b.collectValue = 2;
+			b.collectValue = CollectsBehaviour.COLLECT_CRACKED_HEART;
 			b.addBehaviour(new BounceBehaviour(32));
 			b.addRenderer(new AnimatedSpriteRenderer());
 			b.addBehaviour(new TimeOutBehaviour(300));
@@ -515,7 +515,7 @@ namespace PlatformerPrototype
 			b.tiley = 2; b.tilex = 6;
 			b.frameMax = 1;
 			b.invulnerable = 30;
-			b.collectValue = 6;
+			b.collectValue = CollectsBehaviour.COLLECT_GUN;
 			b.addBehaviour(new BounceBehaviour(32));
 			b.addRenderer(new AnimatedSpriteRenderer());
 			b.addBehaviour(new TimeOutBehaviour(300));
