@@ -220,8 +220,8 @@ namespace PlatformerPrototype
 
 				RawSpriteTileList rs_tiles = new RawSpriteTileList (tiles);
 				RawSpriteTileList rs_bg = new RawSpriteTileList (sprites);
-				RawSpriteTileList spritez = new RawSpriteTileList (sprites);
-				world.spriteList = spritez;
+				RawSpriteTileList rs_sprites = new RawSpriteTileList (sprites);
+				world.spriteList = rs_sprites;
 				world.tiles = rs_tiles;
 
 				int yoffset = 6;
@@ -283,7 +283,7 @@ namespace PlatformerPrototype
 				Entity.drawAll (world.guys, world);
 
 				scene.AddChild (rs_tiles);
-				scene.AddChild (spritez);
+				scene.AddChild (rs_sprites);
 
 				drawUI (world, scene, th);
 
@@ -868,8 +868,7 @@ namespace PlatformerPrototype
 								enrender.render_h = 128;
 								ed.w = 100;
 								ed.h = 100;
-								int seang = r.Next(10);
-								ed.addBehaviour (new ShootFacesAtPlayerBehaviour(90, seang, true));
+								ed.addBehaviour (new ShootFacesAtPlayerBehaviour(90, r.Next(10), true));
 								ed.addBehaviour (new IsHurtByBulletsBehaviour (true));
 								ed.addBehaviour (new PulseBehaviour (enrender, 120, tile_s / 2, true, true));
 								ed.addBehaviour (new PlatformCrawlerBehaviour (true));
@@ -1357,7 +1356,7 @@ namespace PlatformerPrototype
 					th.drawCenter((pos != 0 ? "< " : "") + I18N.getString(I18N.PAGE) + (1 + pos) + (pos != 15 ? " >" : ""), offscreenWidth / 2, 56, eyeCatching, scene);
 					// Pages 0-7 check each level's completed flag and pages 8-15 its all-balloons
 					// flag. Locked pages use the thc font, unlocked ones th.
-					TextHandler tz = world.gameState.levelData[pos % 8, (pos > 7 ? GameState.HAS_ALL_BALLOONS : GameState.HAS_ALL_COMPLETED)] ? th : thc;
+					TextHandler pageFont = world.gameState.levelData[pos % 8, (pos > 7 ? GameState.HAS_ALL_BALLOONS : GameState.HAS_ALL_COMPLETED)] ? th : thc;
 
 					int lx = 48;
 					int ly = 80;
@@ -1366,52 +1365,52 @@ namespace PlatformerPrototype
 
 					switch (pos) {
 						case 8:
-							tz.drawStringTopLeft (I18N.getString(I18N.STORY_0), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft (I18N.getString(I18N.STORY_0), lx, ly, eyeCatching, scene);
 							break;
 						case 9:
-							tz.drawStringTopLeft (I18N.getString(I18N.STORY_1), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft (I18N.getString(I18N.STORY_1), lx, ly, eyeCatching, scene);
 							break;
 						case 10:
-							tz.drawStringTopLeft(I18N.getString(I18N.STORY_2), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.STORY_2), lx, ly, eyeCatching, scene);
 							break;
 						case 11:
-							tz.drawStringTopLeft(I18N.getString(I18N.STORY_3), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.STORY_3), lx, ly, eyeCatching, scene);
 							break;
 						case 12:
-							tz.drawStringTopLeft(I18N.getString(I18N.STORY_4), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.STORY_4), lx, ly, eyeCatching, scene);
 							break;
 						case 13:
-							tz.drawStringTopLeft(I18N.getString(I18N.STORY_5), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.STORY_5), lx, ly, eyeCatching, scene);
 							break;
 						case 14:
-							tz.drawStringTopLeft(I18N.getString(I18N.STORY_6), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.STORY_6), lx, ly, eyeCatching, scene);
 							break;
 						case 15:
-							tz.drawStringTopLeft(I18N.getString(I18N.STORY_7), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.STORY_7), lx, ly, eyeCatching, scene);
 							break;
 						case 0:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_0), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_0), lx, ly, eyeCatching, scene);
 							break;
 						case 1:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_1), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_1), lx, ly, eyeCatching, scene);
 							break;
 						case 2:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_2), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_2), lx, ly, eyeCatching, scene);
 							break;
 						case 3:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_3), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_3), lx, ly, eyeCatching, scene);
 							break;
 						case 4:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_4), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_4), lx, ly, eyeCatching, scene);
 							break;
 						case 5:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_5), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_5), lx, ly, eyeCatching, scene);
 							break;
 						case 6:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_6), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_6), lx, ly, eyeCatching, scene);
 							break;
 						case 7:
-							tz.drawStringTopLeft(I18N.getString(I18N.LESSON_7), lx, ly, eyeCatching, scene);
+							pageFont.drawStringTopLeft(I18N.getString(I18N.LESSON_7), lx, ly, eyeCatching, scene);
 							break;
 						default:
 							break;
@@ -1650,7 +1649,7 @@ namespace PlatformerPrototype
 		/// Radar map. The level is scaled into a 192-pixel-wide strip, with each tile drawn as
 		/// swidth pixels (at least 1).
 		/// </summary>
-		public static void selectRadah(World world, TiledMax.Map m) {
+		public static void drawRadar(World world, TiledMax.Map m) {
 
 			blankFrame ();
 

@@ -6,10 +6,10 @@ namespace PlatformerPrototype
 {
 	public class CollectedBehaviour :Behaviour
 	{
-		Entity cb;
+		Entity target;
 		public CollectedBehaviour (Entity e)
 		{
-			cb = e;
+			target = e;
 		}
 		
 			static float approach(float lfrom, float lto){
@@ -22,9 +22,9 @@ namespace PlatformerPrototype
 		public void Perform (Entity e, World w, List<Behaviour> lbr, List<Entity> ler)
 		{
 			// Moves a quarter of the way to the collector each tick, so it eases in.
-			e.x += approach(cb.x, e.x);
-			e.y += approach(cb.y, e.y);
-			int wanted = (int)(Math.Abs((e.x - cb.x))+Math.Abs((e.y - cb.y)));
+			e.x += approach(target.x, e.x);
+			e.y += approach(target.y, e.y);
+			int wanted = (int)(Math.Abs((e.x - target.x))+Math.Abs((e.y - target.y)));
 			// The icon shrinks as it nears, capped at 32; removed once under 5 pixels away.
 			e.w = Math.Min(wanted, 32);
 			e.h = Math.Min(wanted, 32);

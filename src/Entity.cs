@@ -14,7 +14,7 @@ namespace PlatformerPrototype
 		public bool collected = false;
 		public bool freeze = false;
 		public int invulnerable = 0;
-		public String s = null;
+		public String text = null;
 		public int collectValue = 0;
 		public int tilex,tiley;
 		public int frame,frameMax;

@@ -44,19 +44,19 @@ namespace PlatformerPrototype
 			if(e.collected)return;
 			if(w.gameState.hasGun && w.fire)w.shoot(e);
 			if(w.gameState.hasShift && w.shift){
-				int ahah = 12;
+				int margin = 12;
 				if((!w.right && e.faceLeft) || w.left){
 					// Shift moves 128 pixels (eight 16-pixel steps); the landing spot and 12
 					// pixels either side must be clear at three heights.
 					if (!isSolid (e.x - 128, e.y - 10, w)
 					    && !isSolid (e.x - 128, e.y, w)
 					    && !isSolid (e.x - 128, e.y + 10, w)
-					    && !isSolid (e.x - (128 + ahah), e.y - 10, w)
-					    && !isSolid (e.x - (128 + ahah), e.y, w)
-					    && !isSolid (e.x - (128 + ahah), e.y + 10, w)
-					    && !isSolid (e.x - (128 - ahah), e.y - 10, w)
-					    && !isSolid (e.x - (128 - ahah), e.y, w)
-					    && !isSolid (e.x - (128 - ahah), e.y + 10, w))
+					    && !isSolid (e.x - (128 + margin), e.y - 10, w)
+					    && !isSolid (e.x - (128 + margin), e.y, w)
+					    && !isSolid (e.x - (128 + margin), e.y + 10, w)
+					    && !isSolid (e.x - (128 - margin), e.y - 10, w)
+					    && !isSolid (e.x - (128 - margin), e.y, w)
+					    && !isSolid (e.x - (128 - margin), e.y + 10, w))
 					{
 						// A ghost is left at each of the eight steps to draw the trail.
 						for(int i=0;i<8;i++){
@@ -72,12 +72,12 @@ namespace PlatformerPrototype
 					if (!isSolid (e.x + 128, e.y - 10, w)
 					    && !isSolid (e.x + 128, e.y, w)
 					    && !isSolid (e.x + 128, e.y + 10, w)
-					    && !isSolid (e.x + (128 - ahah), e.y - 10, w)
-					    && !isSolid (e.x + (128 - ahah), e.y, w)
-					    && !isSolid (e.x + (128 - ahah), e.y + 10, w)
-					    && !isSolid (e.x + (128 + ahah), e.y - 10, w)
-					    && !isSolid (e.x + (128 + ahah), e.y, w)
-					    && !isSolid (e.x + (128 + ahah), e.y + 10, w))
+					    && !isSolid (e.x + (128 - margin), e.y - 10, w)
+					    && !isSolid (e.x + (128 - margin), e.y, w)
+					    && !isSolid (e.x + (128 - margin), e.y + 10, w)
+					    && !isSolid (e.x + (128 + margin), e.y - 10, w)
+					    && !isSolid (e.x + (128 + margin), e.y, w)
+					    && !isSolid (e.x + (128 + margin), e.y + 10, w))
 					{
 						for(int i=0;i<8;i++){
 							w.ghostPlayer(e,i);

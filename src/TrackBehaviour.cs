@@ -5,12 +5,12 @@ namespace PlatformerPrototype
 {
 	public class TrackBehaviour : Behaviour
 	{
-		Entity cb;
+		Entity target;
 		public bool offset = false;
 		int trackTime = 150;
 		public TrackBehaviour (Entity e, int track)
 		{
-			cb = e;
+			target = e;
 			trackTime = track;
 		}
 		static float approach(float lfrom, float lto){
@@ -25,21 +25,21 @@ namespace PlatformerPrototype
 			// A trackTime of -1 tracks forever; otherwise it counts down.
 			if(trackTime > 0 || trackTime == -1){
 				if(!offset){
-					e.x += approach(cb.x, e.x);
+					e.x += approach(target.x, e.x);
 					// Aims so the bottom edge meets the target, closing a fifth of the gap each
 					// tick.
-					e.y += approach(cb.y, e.y+e.h);
+					e.y += approach(target.y, e.y+e.h);
 				}else{
-					e.x += approach(cb.x+32, e.x);
-					e.y += approach(cb.y, e.y+e.h);
+					e.x += approach(target.x+32, e.x);
+					e.y += approach(target.y, e.y+e.h);
 				}
 				if(trackTime > 0)trackTime--;
 			}else{
-				e.x += approach(cb.x, e.x);
+				e.x += approach(target.x, e.x);
 				// After tracking it rises 150 above the target and is removed within 35 pixels of
 				// that point, which also clears lickyOn.
-				e.y += approach(cb.y, e.y+150);
-				int wanted = (int)(Math.Abs((e.x - cb.x))+Math.Abs((e.y - (cb.y-132))));
+				e.y += approach(target.y, e.y+150);
+				int wanted = (int)(Math.Abs((e.x - target.x))+Math.Abs((e.y - (target.y-132))));
 				if(wanted < 35){
 					ler.Add (e);
 					w.lickyOn = false;

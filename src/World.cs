@@ -37,7 +37,7 @@ namespace PlatformerPrototype
 		public bool jumpRelease;
 		public bool fire;
 		public bool shift;
-		public bool grav;
+		public bool interact;
 		
 		public bool lickyOn = false;
 		
@@ -245,11 +245,10 @@ namespace PlatformerPrototype
 			}
 			
 			if(currentLevelNumber == -3) {
-				// This local r hides the Random field r inside this block. It holds the
-				// milliseconds left of the battle time.
-				long r = time - st.ElapsedMilliseconds;
+				// The milliseconds left of the battle time.
+				long timeLeft = time - st.ElapsedMilliseconds;
 					
-				if(r > 0) {
+				if(timeLeft > 0) {
 					// The cap of 15 counts everything in guys, including the player and enemy
 					// shots, so heavy fire lowers how many monsters spawn.
 					if(guys.Count < 15)
@@ -284,7 +283,7 @@ namespace PlatformerPrototype
 			jump = Input2.GamePad0.Cross.Press;
 			jumpRelease = Input2.GamePad0.Cross.Release;
 			fire = Input2.GamePad0.Square.Press;
-			grav = Input2.GamePad0.Triangle.Press;
+			interact = Input2.GamePad0.Triangle.Press;
 			shift = Input2.GamePad0.Circle.Press;
 				
 			// Updates run guys, inert, bullets, then collectables. Entities spawned during these
@@ -598,9 +597,9 @@ namespace PlatformerPrototype
 				// Atan2 takes (dx, dy) here, so Sin gives the x part and Cos the y part of a
 				// speed-6 aim at the target. The int casts truncate: a 45-degree shot gets 4.24,
 				// which becomes 4 on each axis. With no target the shot goes straight ahead.
-				float r = (float)Math.Atan2(at.x - shooter.x, at.y - shooter.y);
-				bullet.xv = (int)(Math.Sin(r) * 6);
-				bullet.yv = (int)(Math.Cos(r) * 6);
+				float rad = (float)Math.Atan2(at.x - shooter.x, at.y - shooter.y);
+				bullet.xv = (int)(Math.Sin(rad) * 6);
+				bullet.yv = (int)(Math.Cos(rad) * 6);
 			} else {
 				bullet.xv = (shooter.faceLeft ? -6 : 6);
 			}
@@ -625,9 +624,9 @@ namespace PlatformerPrototype
 			bullet.y = shooter.y;
 			
 			if(at != null) {
-				float r = (float)Math.Atan2(at.x - shooter.x, at.y - shooter.y);
-				bullet.xv = (int)(Math.Sin(r) * 10);
-				bullet.yv = (int)(Math.Cos(r) * 10);
+				float rad = (float)Math.Atan2(at.x - shooter.x, at.y - shooter.y);
+				bullet.xv = (int)(Math.Sin(rad) * 10);
+				bullet.yv = (int)(Math.Cos(rad) * 10);
 			} else {
 				bullet.xv = (shooter.faceLeft ? -6 : 6);
 			}
@@ -868,7 +867,7 @@ namespace PlatformerPrototype
 			e.y = player.y;
 			e.frameMax = 1;
 			e.tiley = 4; e.tilex = 5;
-			e.s = s.ToUpper();
+			e.text = s.ToUpper();
 			toBeAddedToInert.Add(e);
 		}
 		
@@ -883,7 +882,7 @@ namespace PlatformerPrototype
 			e.y = player.y;
 			e.frameMax = 1;
 			e.tiley = 6; e.tilex = 5;
-			e.s = s.ToUpper();
+			e.text = s.ToUpper();
 			toBeAddedToInert.Add(e);
 		}
 	}

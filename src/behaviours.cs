@@ -356,7 +356,7 @@ namespace PlatformerPrototype
                         if(sayfor==0) {
                             // Text lines are split on '\n', so a string loaded through I18N can
                             // hold several lines.
-                            string[] lines = e.s.Split(new char[]{'\n'});
+                            string[] lines = e.text.Split(new char[]{'\n'});
                             if(line>=lines.Length) {
                                 w.dead(e);
                                 w.spark(e);
@@ -393,7 +393,7 @@ namespace PlatformerPrototype
     }
     
     /// <summary>
-    /// A door that loads the given level when touched, but only while w.grav is true.
+    /// A door that loads the given level when touched, but only while w.interact is true.
     /// </summary>
     public class LoadsLevelBehaviour : Behaviour {  
         int level;  
@@ -401,7 +401,7 @@ namespace PlatformerPrototype
             this.level = level;
         }
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
-            if(w.grav) 
+            if(w.interact) 
                 if(e.intersects(w.player)) {
                     // Exits with -1 or 9 record completion for the current level. levelData is
                     // zero-based, so level n uses row n-1. Level 9 and levels at or below 0 record
@@ -427,7 +427,7 @@ namespace PlatformerPrototype
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             // Toggles the player's gravity each frame they overlap. Without gameState.hasGravity,
             // the toggle does nothing.
-            if(w.gameState.hasGravity && w.grav && e.intersects(w.player)) {
+            if(w.gameState.hasGravity && w.interact && e.intersects(w.player)) {
                 w.player.yflip = !w.player.yflip;
                 AppMain.shift.Play();
             }
@@ -437,7 +437,7 @@ namespace PlatformerPrototype
     public class OpensBookBehaviour : Behaviour {
         public OpensBookBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
-            if(w.grav) 
+            if(w.interact) 
                 if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					// Every menu door first draws the loading screen, then opens its screen. The
@@ -451,7 +451,7 @@ namespace PlatformerPrototype
     public class OpensPaddleBallBehaviour : Behaviour {
         public OpensPaddleBallBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
-            if(w.grav) 
+            if(w.interact) 
                 if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					AppMain.drawLoadingComplete(w, AppMain.scene, AppMain.th);
@@ -463,11 +463,11 @@ namespace PlatformerPrototype
     public class OpensMapBehaviour : Behaviour {
         public OpensMapBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
-            if(w.grav) 
+            if(w.interact) 
                 if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					AppMain.drawLoadingComplete(w, AppMain.scene, AppMain.th);
-                    AppMain.selectRadah(w, AppMain.m);
+                    AppMain.drawRadar(w, AppMain.m);
                 }
         }
     }
@@ -533,11 +533,11 @@ namespace PlatformerPrototype
         int shape = 0;
         int rate;
         int count;
-        bool bounce;
-         public PortalBehaviour(int rate, int start, bool bounce) {
+        bool closing;
+         public PortalBehaviour(int rate, int start, bool closing) {
             this.rate = rate;
             this.count = start;
-            this.bounce = bounce;
+            this.closing = closing;
         }
         public void Perform(Entity e, World wo, List<Behaviour> lbr, List<Entity> ler) {
            shape++;
@@ -546,7 +546,7 @@ namespace PlatformerPrototype
            e.w+= (int)(Math.Sin(shape/10.0f) * 3);
            e.h+= (int)(Math.Cos(shape/10.0f) * 3);
            
-           if(bounce) {
+           if(closing) {
                if(shape>60) {
                    e.w-= 5;
                    e.h-= 5;
@@ -554,7 +554,7 @@ namespace PlatformerPrototype
            }
            
            if(wo.player.intersects(e)) {
-               bounce = true;
+               closing = true;
            }
            
            
@@ -590,7 +590,7 @@ namespace PlatformerPrototype
     public class OpensCreditsBehaviour : Behaviour {
         public OpensCreditsBehaviour() {}
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
-            if(w.grav) 
+            if(w.interact) 
                 if(e.intersects(w.player)) {
                     AppMain.door.Play();
 					AppMain.drawLoadingComplete(w, AppMain.scene, AppMain.th);
