@@ -33,14 +33,14 @@ namespace PlatformerPrototype
 				}
 				int x, y;
 				// Sprite is centred on the entity; screen y is then flipped because the level is
-				// tile_h*16 pixels tall and drawing runs bottom-up.
+				// tile_h*tile_s pixels tall and drawing runs bottom-up.
 				x = (int)e.x - wo.xoffset - w / 2;
 				y = (int)e.y - wo.yoffset - h / 2;
 				Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile s = new Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile (
 					new TRS (
 						new Bounds2 (
-							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h*16) - y - h),
-							new Sce.PlayStation.Core.Vector2 (x + w, (AppMain.tile_h*16) - y)
+							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h*AppMain.tile_s) - y - h),
+							new Sce.PlayStation.Core.Vector2 (x + w, (AppMain.tile_h*AppMain.tile_s) - y)
 						)
 					),
 					new Vector2i (e.tilex + e.frame / 5, 15 - e.tiley),

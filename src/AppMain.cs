@@ -2125,9 +2125,9 @@ namespace PlatformerPrototype
 				drawTile32 (24 + i * tile_s, 40 + pox, 32, 32, 7, 2, loadlistbig);
 			}
 
-			th.drawStringTopLeft (I18N.getString(I18N.LOAD), 16 * 17, 32 + pox - 12, Vector4.One, s);
-			th.drawStringTopLeft (I18N.getString(I18N.CANCEL), 16 * 17, 48 + pox - 12, Vector4.One, s);
-			th.drawStringTopLeft (I18N.getString(I18N.DELETE), 16 * 17, 64 + pox - 12, Vector4.One, s);
+			th.drawStringTopLeft (I18N.getString(I18N.LOAD), tile_s * 17, 32 + pox - 12, Vector4.One, s);
+			th.drawStringTopLeft (I18N.getString(I18N.CANCEL), tile_s * 17, 48 + pox - 12, Vector4.One, s);
+			th.drawStringTopLeft (I18N.getString(I18N.DELETE), tile_s * 17, 64 + pox - 12, Vector4.One, s);
 
 		}
 

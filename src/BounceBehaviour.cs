@@ -13,7 +13,7 @@ namespace PlatformerPrototype
 		#region Behaviour implementation
 		
 		static bool isSolid(float x, float y, World w){
-			return !(w.level.getTileId((int)x /16,(int)y/16,3) == 0);
+			return !(w.level.getTileId((int)x/AppMain.tile_s,(int)y/AppMain.tile_s,3) == 0);
 		}
 		
 		float gravity = 0.8f;
@@ -30,7 +30,7 @@ namespace PlatformerPrototype
 			if(isSolid (e.x+(e.xv), e.y+e.yv + size/2, w)){
 				e.yv/=2f;//Because bounces!
 				e.yv*=-1;
-				e.y -= e.y%16;
+				e.y -= e.y%AppMain.tile_s;
 				onGround = true;
 			}else{
 				onGround = false;

@@ -11,7 +11,7 @@ namespace PlatformerPrototype
 		#region Behaviour implementation
 		
 		static bool isSolid(float x, float y, World w){
-			return !(w.level.getTileId((int)x /16,(int)y/16,3) == 0);
+			return !(w.level.getTileId((int)x/AppMain.tile_s,(int)y/AppMain.tile_s,3) == 0);
 		}
 	
 		public void Perform (Entity e, World w, List<Behaviour> lbr, List<Entity> ler)

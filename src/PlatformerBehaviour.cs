@@ -17,10 +17,10 @@ namespace PlatformerPrototype
 		/// Layer 3 is the collision layer; any non-zero tile blocks.
 		/// </summary>
 		static bool isSolid(float x, float y, World w){
-			return w.level.getTileId((int)x/16,(int)y/16,3) != 0;
+			return w.level.getTileId((int)x/AppMain.tile_s,(int)y/AppMain.tile_s,3) != 0;
 		}
 		static bool isOnGrass(float x, float y, World w){
-			return w.level.getTileId((int)x /16,(int)(y - 8)/16,2) != 0;
+			return w.level.getTileId((int)x/AppMain.tile_s,(int)(y - 8)/AppMain.tile_s,2) != 0;
 		}
 		
 		/// <summary>
@@ -142,7 +142,7 @@ namespace PlatformerPrototype
 					if(e.yv > 13f){
 						e.yv = -4f;
 						// Snaps feet to the tile grid, e.g. y 70 becomes 64.
-						e.y -= e.y%16;
+						e.y -= e.y%AppMain.tile_s;
 						w.leaf(e);w.grass(e);w.grass(e);w.grass(e);
 						if(e.xv > 1)e.xv = 1;
 						if(e.xv < -1)e.xv = -1;
@@ -150,7 +150,7 @@ namespace PlatformerPrototype
 					}else{
 						if(!onGround)AppMain.softland.Play();
 						e.yv = 0;
-						e.y -= e.y%16;
+						e.y -= e.y%AppMain.tile_s;
 						onGround = true;
 					}
 				}else{
@@ -194,7 +194,7 @@ namespace PlatformerPrototype
 								if(e.yv >3) e.yv = 3;
 								// Sliding on a left wall pins x to 12 pixels into the tile column
 								// and caps fall speed at 3.
-								e.x = (e.x - e.x%16)+12;
+								e.x = (e.x - e.x%AppMain.tile_s)+12;
 								e.faceLeft = false;
 								toAnimate(e,3,1);
 								w.dust(e);
@@ -210,7 +210,7 @@ namespace PlatformerPrototype
 								e.faceLeft = true;
 							}else if(w.right){
 								if(e.yv >3) e.yv = 3;
-								e.x = (e.x + (16 - (e.x%16)))-12;
+								e.x = (e.x + (AppMain.tile_s - (e.x%AppMain.tile_s)))-12;
 								e.faceLeft = true;
 								toAnimate(e,4,1);
 								w.dust(e);
@@ -233,7 +233,7 @@ namespace PlatformerPrototype
 						e.yv = 4f;
 						// With gravity flipped, snaps to the bottom pixel of the tile, e.g. y 70
 						// becomes 79.
-						e.y += (15 - e.y%16);
+						e.y += (15 - e.y%AppMain.tile_s);
 						w.leaf(e);w.grass(e);w.grass(e);w.grass(e);
 						if(e.xv > 1)e.xv = 1;
 						if(e.xv < -1)e.xv = -1;
@@ -241,7 +241,7 @@ namespace PlatformerPrototype
 					}else{
 						if(!onGround)AppMain.softland.Play();
 						e.yv = 0;
-						e.y += (15 - e.y%16);
+						e.y += (15 - e.y%AppMain.tile_s);
 						onGround = true;
 					}
 				}else{
@@ -281,7 +281,7 @@ namespace PlatformerPrototype
 								e.faceLeft = false;
 							}else if(w.left){
 								if(e.yv < -3) e.yv = -3;
-								e.x = (e.x - e.x%16)+12;
+								e.x = (e.x - e.x%AppMain.tile_s)+12;
 								e.faceLeft = false;
 								toAnimate(e,3,1);
 								w.dust(e);
@@ -297,7 +297,7 @@ namespace PlatformerPrototype
 								e.faceLeft = true;
 							}else if(w.right){
 								if(e.yv < -3) e.yv = -3;
-								e.x = (e.x + (16 - (e.x%16)))-12;
+								e.x = (e.x + (AppMain.tile_s - (e.x%AppMain.tile_s)))-12;
 								e.faceLeft = true;
 								toAnimate(e,4,1);
 								w.dust(e);

@@ -29,8 +29,8 @@ namespace PlatformerPrototype
 				Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile s = new Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile (
 					new TRS (
 						new Bounds2 (
-							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h-2)*16 - y),
-							new Sce.PlayStation.Core.Vector2 (x + 32, (AppMain.tile_h*16) - y)
+							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h-2)*AppMain.tile_s - y),
+							new Sce.PlayStation.Core.Vector2 (x + 32, (AppMain.tile_h*AppMain.tile_s) - y)
 						)
 					),
 					new Vector2i (e.tilex + e.frame / 3, 15 - e.tiley),

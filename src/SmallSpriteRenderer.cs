@@ -27,8 +27,8 @@ namespace PlatformerPrototype
 				Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile s = new Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile (
 					new TRS (
 						new Bounds2 (
-							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h*16) - y - e.h),
-							new Sce.PlayStation.Core.Vector2 (x + e.w, (AppMain.tile_h*16) - y)
+							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h*AppMain.tile_s) - y - e.h),
+							new Sce.PlayStation.Core.Vector2 (x + e.w, (AppMain.tile_h*AppMain.tile_s) - y)
 						)
 					),
 					new Vector2i (e.tilex + e.frame / 5, 31 - e.tiley),

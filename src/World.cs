@@ -77,11 +77,11 @@ namespace PlatformerPrototype
 			// Spawn coordinates are in pixels on 16-pixel tiles, with a 10-pixel margin. The map
 			// must be more than 20 tiles wide and high, because r.Next throws on a negative bound.
 			// Example: a 40-tile-wide map gives x in 10..329.
-			monster.x = r.Next((level.Width - 20) * 16) + 10;
-			monster.y = r.Next((level.Height - 20) * 16) + 10;
+			monster.x = r.Next((level.Width - 20) * AppMain.tile_s) + 10;
+			monster.y = r.Next((level.Height - 20) * AppMain.tile_s) + 10;
 			
 			// no spawning on full tiles please
-			if(level.getTileId((int)monster.x / 16, (int)monster.y / 16, 3) != 0)
+			if(level.getTileId((int)monster.x / AppMain.tile_s, (int)monster.y / AppMain.tile_s, 3) != 0)
 				return;
 			
 			AnimatedSpriteRenderer asr = new AnimatedSpriteRenderer();
@@ -559,9 +559,9 @@ namespace PlatformerPrototype
 			// direction of travel, to bring the dust toward the tile edge. The dust bounces back
 			// at a fifth of the bullet's speed.
 			if(bullet.xv > 0) 
-				dust.x -= bullet.x % 16;
+				dust.x -= bullet.x % AppMain.tile_s;
 			else
-				dust.x += bullet.x % 16;
+				dust.x += bullet.x % AppMain.tile_s;
 			bool b = r.NextDouble() > 0.5;
 			dust.xv = bullet.xv / 5f * -1f;
 			// The tile-3 variant also jumps 3 higher, so the sprite choice and height come from

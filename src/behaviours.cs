@@ -53,7 +53,7 @@ namespace PlatformerPrototype
 				// The bounds are in pixels with 16 px tiles. They allow 8 tiles past the right and
 				// bottom edges and 128 px past the left and top. For example, a 50-tile-wide level
 				// sends the player back once x exceeds 928.
-				if(e.y>(w.level.Height+8)*16 | e.y<-128 | e.x>(w.level.Width+8)*16 | e.x<-128) {
+				if(e.y>(w.level.Height+8)*AppMain.tile_s | e.y<-128 | e.x>(w.level.Width+8)*AppMain.tile_s | e.x<-128) {
 					// Any hit or fall clears the gun count and gives 50 frames of invulnerability.
 					w.gameState.guns = 0;
 					e.invulnerable = 50;
@@ -214,12 +214,12 @@ namespace PlatformerPrototype
         private static bool isSolid(float x, float y, World w) {
             y+=16;
    
-            if(x/16<1 | y/16<1) return true;
-            return w.level.getTileId((int)x/16, (int)y/16, 3)!=0;        
+            if(x/AppMain.tile_s<1 | y/AppMain.tile_s<1) return true;
+            return w.level.getTileId((int)x/AppMain.tile_s, (int)y/AppMain.tile_s, 3)!=0;        
         }
         private static bool isOnGrass(float x, float y, World w) {
             y+=16;
-            return w.level.getTileId((int)x/16, (int)(y-8)/16, 2)!=0;        
+            return w.level.getTileId((int)x/AppMain.tile_s, (int)(y-8)/AppMain.tile_s, 2)!=0;        
         }
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             // Velocity comes from the direction chosen last frame, so a turn decided below takes
@@ -297,8 +297,8 @@ namespace PlatformerPrototype
         public DiesOnGroundBehaviour() {}
         private static bool isSolid(float x, float y, World w) {
 
-            if(x/16<1 | y/16<1) return true;
-            return w.level.getTileId((int)x/16, (int)y/16, 3)!=0;
+            if(x/AppMain.tile_s<1 | y/AppMain.tile_s<1) return true;
+            return w.level.getTileId((int)x/AppMain.tile_s, (int)y/AppMain.tile_s, 3)!=0;
         }
         public void Perform(Entity e, World w, List<Behaviour> lbr, List<Entity> ler) {
             if(isSolid(e.x, e.y, w)) {
