@@ -36,7 +36,7 @@ namespace PlatformerPrototype
 				// tile_h*tile_s pixels tall and drawing runs bottom-up.
 				x = (int)e.x - wo.xoffset - w / 2;
 				y = (int)e.y - wo.yoffset - h / 2;
-				Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile s = new Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile (
+				RawSpriteTile s = new RawSpriteTile (
 					new TRS (
 						new Bounds2 (
 							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h*AppMain.tile_s) - y - h),

@@ -135,7 +135,7 @@ namespace PlatformerPrototype
 			// Everything is laid out in 480x272 offscreen pixels and scaled to the real viewport
 			// here. With a 500x400 viewport the scale is about 1.04 horizontally and 1.47
 			// vertically.
-			scene.Scale = new Vector2 ((float)width/(float)offscreenWidth, (float)height/(float)offscreenHeight); 
+			scene.Scale = new Vector2 ((float)width/offscreenWidth, (float)height/offscreenHeight); 
 				
 			World world = new World ();
 			world.sprites = sprites;
@@ -152,8 +152,6 @@ namespace PlatformerPrototype
 			m = Map.Open ("/Application/resources/background.tmx");
 
 			world.level = Map.Open ("/Application/resources/stageselect.tmx");
-
-			Random r = new Random ();
 
 			loadSounds ();
 
@@ -219,7 +217,6 @@ namespace PlatformerPrototype
 				}
 
 				RawSpriteTileList rs_tiles = new RawSpriteTileList (tiles);
-				RawSpriteTileList rs_bg = new RawSpriteTileList (sprites);
 				RawSpriteTileList rs_sprites = new RawSpriteTileList (sprites);
 				world.spriteList = rs_sprites;
 				world.tiles = rs_tiles;
@@ -1095,7 +1092,7 @@ namespace PlatformerPrototype
 
 		static void drawLogo(Scene scene, TextureInfo tex) {
 			
-			float w = ((float)tex.Texture.Width / (float)tex.Texture.Height) * ((offscreenHeight / 4) * 3);
+			float w = ((float)tex.Texture.Width / tex.Texture.Height) * ((offscreenHeight / 4) * 3);
 			float x = (offscreenWidth - w) / 2f;
 			float y = offscreenHeight / 8;
 
@@ -1660,7 +1657,6 @@ namespace PlatformerPrototype
 			int starty = 32;
 
 			int ww = offscreenWidth - w * 2;
-			int hh = offscreenHeight - starty * 2;
 
 			int swidth = ww / world.level.Width;
 
@@ -1785,17 +1781,6 @@ namespace PlatformerPrototype
 			+ "\n\n" +
 				I18N.getString(I18N.PRESS_START);
 
-			int w = 144;
-			int starty = 32;
-
-			int ww = offscreenWidth - w * 2;
-			int hh = offscreenHeight - starty * 2;
-
-			int swidth = ww / world.level.Width;
-
-			if (swidth == 0) swidth = 1;
-
-
 			bool nextScreen = false;
 
 			while (true) {
@@ -1858,17 +1843,6 @@ namespace PlatformerPrototype
 				"    \n" + 
 				I18N.getString(I18N.PRESS_START);
 
-			int w = 144;
-			int starty = 32;
-
-			int ww = offscreenWidth - w * 2;
-			int hh = offscreenHeight - starty * 2;
-
-			int swidth = ww / world.level.Width;
-
-			if (swidth == 0) swidth = 1;
-
-
 			bool nextScreen = false;
 
 			while (true) {
@@ -1928,16 +1902,6 @@ namespace PlatformerPrototype
 			string target = I18N.getString(I18N.CREDITS_SPLASH);
 
 			string target2 = I18N.getString(I18N.CREDITS);
-
-			int w = 144;
-			int starty = 32;
-
-			int ww = offscreenWidth - w * 2;
-			int hh = offscreenHeight - starty * 2;
-
-			int swidth = ww / world.level.Width;
-
-			if (swidth == 0) swidth = 1;
 
 			bool nextScreen = false;
 

@@ -26,7 +26,6 @@ namespace PlatformerPrototype
 		}
 		
 		#endregion
-		static Random r = new Random();
 		
 	}
 }

@@ -26,7 +26,7 @@ namespace PlatformerPrototype
 				// and e.h say.
 				x = (int)e.x - 16 - w.xoffset;
 				y = (int)e.y - 16 - w.yoffset;
-				Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile s = new Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile (
+				RawSpriteTile s = new RawSpriteTile (
 					new TRS (
 						new Bounds2 (
 							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h-2)*AppMain.tile_s - y),

@@ -24,7 +24,7 @@ namespace PlatformerPrototype
 				// sprite goes into w.tiles.
 				x = (int)e.x - e.w/2 - w.xoffset; 
 				y = (int)e.y - e.h/2 - w.yoffset; 
-				Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile s = new Sce.PlayStation.HighLevel.GameEngine2D.RawSpriteTile (
+				RawSpriteTile s = new RawSpriteTile (
 					new TRS (
 						new Bounds2 (
 							new Sce.PlayStation.Core.Vector2 (x, (AppMain.tile_h*AppMain.tile_s) - y - e.h),

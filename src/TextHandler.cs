@@ -18,8 +18,6 @@ namespace PlatformerPrototype
 			// other character breaks it.
 			fm = new FontMap (f, "0123456789ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz:[]{}/.,!?'-%>< @", height);
 			fm.Texture.SetFilter (Sce.PlayStation.Core.Graphics.TextureFilterMode.Disabled);
-			
-			f = new Sce.PlayStation.Core.Imaging.Font (name, height, Sce.PlayStation.Core.Imaging.FontStyle.Regular);
 		}
 		
 		public void drawStringTopLeft(string s, int x, int y, Vector4 col, Scene scene){

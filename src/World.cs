@@ -418,8 +418,7 @@ namespace PlatformerPrototype
 			// height, and moves with yv in 0..3.
 			dust.yv = (float)r.NextDouble() * 3f;
 			dust.tiley = 2; dust.tilex = 14;
-			VelocityBehaviour vb = new VelocityBehaviour(false);
-			dust.addBehaviour(vb);
+			dust.addBehaviour(new VelocityBehaviour(false));
 			dust.addBehaviour(new DriftBehaviour(true));
 			dust.addRenderer(new SmallSpriteRenderer());
 			dust.addBehaviour(new TimeOutBehaviour(100));
