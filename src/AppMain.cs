@@ -24,7 +24,7 @@ namespace PlatformerPrototype
 		public static int width;
 		public static int height;
 
-		// Tile set size
+		// View size in tiles
 		public static int tile_w = 30;
 		public static int tile_h = 20;
 
@@ -364,8 +364,8 @@ namespace PlatformerPrototype
 		}
 
 		/// <summary>
-		/// Rebuilds collectables and markers from object layer 5 of the current level. The orb and
-		/// balloon counters are reset first, so this must run once per level load.
+		/// Rebuilds collectables and markers from object layer 5 of the current level. The memory card
+		/// and balloon counters are reset first, so this must run once per level load.
 		/// </summary>
 		public static void makeCollectables(World w) {
 

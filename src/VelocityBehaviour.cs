@@ -10,7 +10,7 @@ namespace PlatformerPrototype
 			this.decay = decay;
 		}
 		
-		public bool osd = true;
+		public bool cullOffscreen = true;
 		
 		#region Behaviour implementation
 		float slowDown = 0.5f;
@@ -42,8 +42,8 @@ namespace PlatformerPrototype
 			int w,h;
 			w = AppMain.offscreenWidth;
 			h = AppMain.offscreenHeight;
-			// When osd is set, anything fully off the visible area is queued for removal.
-			if(osd){
+			// When cullOffscreen is set, anything fully off the visible area is queued for removal.
+			if(cullOffscreen){
 				//Culling!
 				if(e.x > ox+w || 
 					e.x+e.w < ox || 
